@@ -14,6 +14,8 @@ using MouseCrossingUI.Views;
 using Microsoft.Win32;
 using System.Runtime.CompilerServices;
 using System.Security.Policy;
+using LogMgr = MouseCrossingUI.Utils.LogMgr;
+using MessageBoxButton = MouseCrossingUI.Dialogs.MessageBoxButton;
 
 namespace MouseCrossingUI
 {

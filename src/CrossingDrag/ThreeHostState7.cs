@@ -237,8 +237,8 @@ namespace MouseCrossingUI.CrossingDrag
                 // XH3X
                 if (draggedOneThumb.centerPoint.YPos > context.CanvasCenter.YPos + 4 + thumbHeight / 3)
                 {
-                    hostThree.Direction = HostItem.RIGHT;
-                    hostTwo.Direction = HostItem.MIDDLE;
+                    hostThree.Direction = HostItem.MIDDLE;
+                    hostTwo.Direction = HostItem.RIGHT;
                     context.ChangeState(new ThreeHostStateRL());
                 }
                 return;

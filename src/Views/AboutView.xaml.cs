@@ -12,6 +12,7 @@ using MouseCrossingUI.Dialogs;
 using MouseCrossingUI.Service;
 using MouseCrossingUI.Utils;
 using System.Runtime.CompilerServices;
+using LogMgr = MouseCrossingUI.Utils.LogMgr;
 
 namespace MouseCrossingUI.Views
 {

@@ -11,6 +11,7 @@ using MouseCrossingUI.Models;
 using MouseCrossingUI.Service;
 using MouseCrossingUI.Utils;
 using MouseCrossingUI.Utils.LogMgr;
+using LogMgr = MouseCrossingUI.Utils.LogMgr;
 
 namespace MouseCrossingUI.Views
 {
@@ -76,7 +77,7 @@ namespace MouseCrossingUI.Views
             bool isKeyBoard = device.deviceType == 0x10bf;//键盘
             bool isPKeyBoard = device.deviceType == 0x10c8;
             var dicContionEnale = CrossingServiceHelper
-                .WhenServiceReadyRunBool<uint, bool>(LoadDll.RpcNeedUpgrade,
+                .WhenServiceReadyRunBool(LoadDll.RpcNeedUpgrade,
                     Convert.ToUInt32(deviceId.Text));
             LogMgr.LoggerManager.WriteInfo($"isNeedUpgrade:{dicContionEnale} deviceid:{deviceId.Text}");
             // The upgrade check comes before navigation, so a device that needs an upgrade never
@@ -277,7 +278,7 @@ namespace MouseCrossingUI.Views
         {
             // Create runs only when GetDeviceList reports at least one device. With zero devices
             // the list stays empty and the status text shows.
-            bool getResult = CrossingServiceHelper.WhenServiceReadyRunBool<bool>(GetDeviceList);
+            bool getResult = CrossingServiceHelper.WhenServiceReadyRunBool(GetDeviceList);
             if (getResult)
             {
                 Create();
