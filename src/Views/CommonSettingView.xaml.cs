@@ -57,6 +57,7 @@ namespace MouseCrossingUI.Views
             {
                 AutoBootBtn.IsChecked = false;
             }         
+            AutoUpgradeBtn.IsChecked = Settings.Default.AutoUpgrade;
         }
 
         private void AutoBootBtn_OnClick(object sender, RoutedEventArgs e)

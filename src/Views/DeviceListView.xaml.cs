@@ -260,12 +260,9 @@ namespace MouseCrossingUI.Views
                 {
                     menuDto.BtnOpacity = 0.6;
                 }
-                // This is a break, not a continue, so the first offline entry ends the list.
-                // Because of the sort, that is the first offline mouse, and every keyboard after
-                // it is dropped even when it is online.
                 if (!menuDto.IsOnline) //只显示连接设备记录
                 {
-                    break;
+                    continue;
                 }
                 MenuDtos.Add(menuDto);
             }

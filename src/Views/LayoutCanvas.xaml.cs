@@ -318,20 +318,23 @@ namespace MouseCrossingUI.Views
             // Any other notification is ignored and the handler stays subscribed.
             if (e == "HostUpdate")
             {
-                try
+                Application.Current.Dispatcher.Invoke(() =>
                 {
-                    _storyboard.Stop(this);
-                    RefreshButton.Visibility = Visibility.Visible;
-                    RectDis.Visibility = Visibility.Collapsed;
-                    LoadDll.LayoutDataSend -= DataReceived;
-                    layoutCanvasViewModel.DeviceID = _midData.DeviceInfo.deviceId;
-                    // Reloads the layout for the current device after the list update.
-                    layoutCanvasViewModel.Loaded();
-                }
-                catch (Exception exception)
-                {
-                    LoggerManager.WriteError($"DataReceived:{exception.Message}");
-                }
+                    try
+                    {
+                        _storyboard.Stop(this);
+                        RefreshButton.Visibility = Visibility.Visible;
+                        RectDis.Visibility = Visibility.Collapsed;
+                        LoadDll.LayoutDataSend -= DataReceived;
+                        layoutCanvasViewModel.DeviceID = _midData.DeviceInfo.deviceId;
+                        // Reloads the layout for the current device after the list update.
+                        layoutCanvasViewModel.Loaded();
+                    }
+                    catch (Exception exception)
+                    {
+                        LoggerManager.WriteError($"DataReceived:{exception.Message}");
+                    }
+                });
             }
         }
 

@@ -814,19 +814,22 @@ namespace MouseCrossingUI.Views
             // Any message other than "HostUpdate" is ignored and the subscription stays in place.
             if (e == "HostUpdate")
             {
-                try
+                System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
-                    _storyboard.Stop(this);
-                    RefreshButton.Visibility = System.Windows.Visibility.Visible;
-                    RectDis.Visibility = System.Windows.Visibility.Collapsed;
-                    LoadDll.LayoutDataSend -= DataReceived;
-                    MouseCrossingUI.Views.LayoutCanvas.Current.layoutCanvasViewModel.DeviceID = midData.DeviceInfo.deviceId;
-                    MouseCrossingUI.Views.LayoutCanvas.Current.layoutCanvasViewModel.Loaded();
-                }
-                catch (Exception ex)
-                {
-                    LoggerManager.WriteError("DataReceived:" + ex.Message);
-                }
+                    try
+                    {
+                        _storyboard.Stop(this);
+                        RefreshButton.Visibility = System.Windows.Visibility.Visible;
+                        RectDis.Visibility = System.Windows.Visibility.Collapsed;
+                        LoadDll.LayoutDataSend -= DataReceived;
+                        MouseCrossingUI.Views.LayoutCanvas.Current.layoutCanvasViewModel.DeviceID = midData.DeviceInfo.deviceId;
+                        MouseCrossingUI.Views.LayoutCanvas.Current.layoutCanvasViewModel.Loaded();
+                    }
+                    catch (Exception ex)
+                    {
+                        LoggerManager.WriteError("DataReceived:" + ex.Message);
+                    }
+                });
                 
             }
         }

@@ -337,10 +337,10 @@ namespace MouseCrossingUI.Views
                 switch (cultureStr)
                 {
                     case "zh-CN":
-                        process.StartInfo.FileName = "https://consumer.example/cn/support/accessories/wireless-mouse/";
+                        process.StartInfo.FileName = ConstantParam.MOUSE_CN_UPDATE_URL;
                         break;
                     case "en-US":
-                        process.StartInfo.FileName = "https://consumer.example/en/support/accessories/wireless-mouse/";
+                        process.StartInfo.FileName = ConstantParam.MOUSE_EN_UPDATE_URL;
                         break;
                     default:
                         break;
@@ -351,10 +351,10 @@ namespace MouseCrossingUI.Views
                 switch (cultureStr)
                 {
                     case "zh-CN":
-                        process.StartInfo.FileName = "https://consumer.example/cn/support/accessories/ultrathin-keyboard/";
+                        process.StartInfo.FileName = ConstantParam.KEYBOARD_CN_UPDATE_URL;
                         break;
                     case "en-US":
-                        process.StartInfo.FileName = "https://consumer.example/en/support/accessories/ultrathin-keyboard/";
+                        process.StartInfo.FileName = ConstantParam.KEYBOARD_EN_UPDATE_URL;
                         break;
                     default:
                         break;
