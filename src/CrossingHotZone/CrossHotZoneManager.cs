@@ -74,6 +74,7 @@ namespace MouseCrossingUI.CrossingHotZone
             var zone = new Window
             {
                 WindowStyle = WindowStyle.None,
+                AllowsTransparency = true,
                 ResizeMode = ResizeMode.NoResize,
                 Topmost = true,
                 ShowInTaskbar = false,
