@@ -35,7 +35,7 @@ namespace MouseCrossingUI.Tests
         {
             StubReset();
             StubAddDevice(MOUSE_ID, PermissionDevice.轻量左屏, 0x21, "Mouse A", true, true, false, 0xA1F, false);
-            StubAddDevice(KEYBOARD_ID, 0x10BF, 0x41, "Keyboard B", false, false, true, 0x203, true);
+            StubAddDevice(KEYBOARD_ID, 0x10BF, 0x41, "Keyboard B", true, false, true, 0x203, true);
         }
 
         private static DpiAdjustViewModel ViewModelFor(uint deviceId)
@@ -52,7 +52,7 @@ namespace MouseCrossingUI.Tests
             Assert.Equal((MOUSE_ID, PermissionDevice.轻量左屏, 0x21, "Mouse A", true, true, false),
                 (list[0].deviceId, list[0].deviceType, list[0].deviceColor, list[0].deviceName,
                     list[0].onlineStatus, list[0].crossEnable, list[0].synergyEnable));
-            Assert.Equal((KEYBOARD_ID, 0x10BF, 0x41, "Keyboard B", false, false, true),
+            Assert.Equal((KEYBOARD_ID, 0x10BF, 0x41, "Keyboard B", true, false, true),
                 (list[1].deviceId, list[1].deviceType, list[1].deviceColor, list[1].deviceName,
                     list[1].onlineStatus, list[1].crossEnable, list[1].synergyEnable));
 
@@ -89,6 +89,7 @@ namespace MouseCrossingUI.Tests
         [Fact]
         public void UnknownDpiGearGivesFirst()
         {
+            ViewModelFor(MOUSE_ID).SetCurrentValue(Dpi.Third);
             Assert.Equal(Dpi.First, ViewModelFor(MOUSE_ID).GetCurrentDpiValue(7));
         }
 

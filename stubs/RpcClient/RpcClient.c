@@ -83,7 +83,7 @@ static uint32_t callCount;
 static Callback deviceCallback;
 static Callback commonCallback;
 static Event events[MAX_EVENTS];
-static int eventHead, eventTail, listening;
+static int eventHead, eventTail, listening, loops;
 
 /* Call with lock held. */
 static Device *lookup(uint32_t deviceId)
@@ -101,12 +101,21 @@ static Device *find_device(uint32_t deviceId)
     return lookup(deviceId);
 }
 
-/* The layout the service gives hosts it has not been told where to put: a row. */
+/* The layout the service gives hosts it has not been told where to put: a row, the shown hosts
+ * at positions 1..n in their present order. */
 static void set_row_layout(Device *d)
 {
-    int shown = 0;
-    for (int i = 0; i < d->hostCount; i++)
+    int shown = 0, position[MAX_HOSTS];
+    for (int i = 0; i < d->hostCount; i++) {
+        position[i] = 1;
+        for (int j = 0; j < d->hostCount; j++)
+            position[i] += !d->removed[j] && (d->hosts[j].position < d->hosts[i].position
+                                              || (d->hosts[j].position == d->hosts[i].position && j < i));
         shown += !d->removed[i];
+    }
+    for (int i = 0; i < d->hostCount; i++)
+        if (!d->removed[i])
+            d->hosts[i].position = position[i];
     d->layoutCase = shown <= 1 ? 0 : shown == 2 ? 1 : 3;
 }
 
@@ -130,7 +139,6 @@ static void copy_name(uint16_t *to, const uint16_t *from)
 }
 
 int64_t RpcClientInitialize(void) { return 0; }
-void RpcClientClose(void) { }
 
 uint32_t RpcGetServiceStatus(void)
 {
@@ -296,7 +304,8 @@ int32_t RpcGetHostList(uint32_t deviceId, HostInfo *list, int32_t count)
     return d != NULL;
 }
 
-/* pos1Index..pos3Index name the host channel at layout position 1..3. */
+/* pos1Index..pos3Index name the host channel at layout position 1..3; a slot the layout does not
+ * use repeats a channel, so a host takes the first slot that names it. */
 void RpcSetLayoutInfo(uint32_t deviceId, uint8_t caseId, uint8_t pos1Index, uint8_t pos2Index, uint8_t pos3Index)
 {
     uint8_t slots[3] = { pos1Index, pos2Index, pos3Index };
@@ -306,8 +315,10 @@ void RpcSetLayoutInfo(uint32_t deviceId, uint8_t caseId, uint8_t pos1Index, uint
         d->layoutCase = caseId;
         for (int i = 0; i < d->hostCount; i++)
             for (int p = 0; p < 3; p++)
-                if (d->hosts[i].index == slots[p])
+                if (d->hosts[i].index == slots[p]) {
                     d->hosts[i].position = p + 1;
+                    break;
+                }
     }
     pthread_mutex_unlock(&lock);
 }
@@ -380,21 +391,26 @@ void RpcSetCallback(Callback cb)
     pthread_mutex_unlock(&lock);
 }
 
-/* Runs on the caller's thread and hands each event to its callback until RpcUnregisterEvent. */
+/* Runs on the caller's thread and hands each event to its callback until RpcUnregisterEvent,
+ * RpcClientClose or a later RpcRegisterEvent. */
 void RpcRegisterEvent(void)
 {
     pthread_mutex_lock(&lock);
-    listening = 1;
-    while (listening) {
+    int me = listening = ++loops;
+    while (listening == me) {
         if (eventHead == eventTail) {
             pthread_cond_wait(&eventReady, &lock);
             continue;
         }
         Event ev = events[eventHead];
         eventHead = (eventHead + 1) % MAX_EVENTS;
-        Callback cb = ev.isDevice ? deviceCallback : commonCallback;
         pthread_mutex_unlock(&lock);
         usleep(EVENT_DELAY_US);
+        pthread_mutex_lock(&lock);
+        if (listening != me)
+            break;
+        Callback cb = ev.isDevice ? deviceCallback : commonCallback;
+        pthread_mutex_unlock(&lock);
         if (cb)
             cb(ev.type, ev.deviceId, ev.parameter);
         pthread_mutex_lock(&lock);
@@ -410,6 +426,9 @@ void RpcUnregisterEvent(void)
     pthread_mutex_unlock(&lock);
 }
 
+/* Closing the connection ends the event loop too. */
+void RpcClientClose(void) { RpcUnregisterEvent(); }
+
 /* ---- Set up by tests ---- */
 
 void StubReset(void)
@@ -418,6 +437,7 @@ void StubReset(void)
     memset(devices, 0, sizeof devices);
     deviceCount = 0;
     activeDeviceId = 0;
+    eventHead = eventTail = 0;
     autoStart = privacy = 0;
     serviceStatus = SERVICE_READY;
     pthread_mutex_unlock(&lock);
@@ -442,6 +462,8 @@ void StubAddDevice(uint32_t deviceId, int32_t deviceType, int32_t deviceColor, c
         copy_name(d->info.deviceName, name);
         d->fwVersion = fwVersion;
         d->needUpgrade = needUpgrade;
+        if (crossEnable)
+            activeDeviceId = deviceId;
         post_event(1, TP_CROSS_OPERATOR_PLUG, deviceId, (uint32_t)deviceType);
     }
     pthread_mutex_unlock(&lock);
