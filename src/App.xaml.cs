@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
@@ -97,6 +98,7 @@ namespace MouseCrossingUI
             catch (Exception ex)
             {
                 LogMgr.LoggerManager.WriteError("Register Service Error" + ex.Message);
+                System.Windows.Application.Current.Shutdown();
             }
         }
 
@@ -107,12 +109,12 @@ namespace MouseCrossingUI
             {
                 var signFile = X509Certificate.CreateFromSignedFile(domainBase);
                 var org = signFile.Subject.Split(',');
-                if(org.Length > 0 && org[0]=="CN=南京安来诺信息科技有限公司")
+                if(IsTrustedFile(domainBase) && org.Length > 0 && org[0]=="CN=南京安来诺信息科技有限公司")
                 {
                     LogMgr.LoggerManager.WriteInfo("valid dll, open it");
                     return true;
                 }
-                LogMgr.LoggerManager.WriteError("unexpected signer: " + signFile.Subject);
+                LogMgr.LoggerManager.WriteError("untrusted file or unexpected signer: " + signFile.Subject);
             }
             catch(Exception ex)
             {
@@ -121,6 +123,60 @@ namespace MouseCrossingUI
             return false;
 
         }
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private struct WinTrustFileInfo
+        {
+            public int cbStruct;
+            public string pcwszFilePath;
+            public IntPtr hFile;
+            public IntPtr pgKnownSubject;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct WinTrustData
+        {
+            public int cbStruct;
+            public IntPtr pPolicyCallbackData;
+            public IntPtr pSIPClientData;
+            public int dwUIChoice;
+            public int fdwRevocationChecks;
+            public int dwUnionChoice;
+            public IntPtr pFile;
+            public int dwStateAction;
+            public IntPtr hWVTStateData;
+            public IntPtr pwszURLReference;
+            public int dwProvFlags;
+            public int dwUIContext;
+        }
+
+        [DllImport("wintrust.dll", CharSet = CharSet.Unicode)]
+        private static extern int WinVerifyTrust(IntPtr hwnd, ref Guid action, ref WinTrustData data);
+
+        /// <summary>
+        /// Authenticode check of the file itself: its hash against the signature, and the signer's
+        /// chain up to a trusted root. WinVerifyTrust gives 0 only for a trusted file.
+        /// </summary>
+        private static bool IsTrustedFile(string path)
+        {
+            var fileInfo = new WinTrustFileInfo { cbStruct = Marshal.SizeOf(typeof(WinTrustFileInfo)), pcwszFilePath = path };
+            IntPtr pFile = Marshal.AllocHGlobal(fileInfo.cbStruct);
+            try
+            {
+                Marshal.StructureToPtr(fileInfo, pFile, false);
+                // WTD_UI_NONE, WTD_REVOKE_NONE, WTD_CHOICE_FILE
+                var data = new WinTrustData { cbStruct = Marshal.SizeOf(typeof(WinTrustData)), dwUIChoice = 2, dwUnionChoice = 1, pFile = pFile };
+                // WINTRUST_ACTION_GENERIC_VERIFY_V2
+                var action = new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE");
+                return WinVerifyTrust(IntPtr.Zero, ref action, ref data) == 0;
+            }
+            finally
+            {
+                Marshal.DestroyStructure(pFile, typeof(WinTrustFileInfo));
+                Marshal.FreeHGlobal(pFile);
+            }
+        }
+
         bool SafeInit()
         {
             int retry = 0;
@@ -185,7 +241,7 @@ namespace MouseCrossingUI
         private void Application_Startup(object sender, StartupEventArgs e)
         {
             //存储注册表的Key
-            var key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Galvorio\\MouseCrossing", true);
+            var key = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Galvorio\\MouseCrossing", true);
             string language = (string) key.GetValue("MouseCrossingUI_Language");
             if (language == null)//不设置注册表的值时，语言默认是简体
             {

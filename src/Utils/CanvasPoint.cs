@@ -56,7 +56,7 @@ namespace MouseCrossingUI.Utils
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return XPos.GetHashCode() ^ YPos.GetHashCode();
         }
     }
 }

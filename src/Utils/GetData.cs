@@ -15,11 +15,12 @@ namespace MouseCrossingUI.Utils
         public static Models.DeviceInfo[] GetDeviceList()
         {
             LoggerManager.WriteInfo("GetDeviceList start");
-            // Buffer holds 16 DeviceInfo structs; the list is copied in before the count is read.
+            // Buffer holds 16 DeviceInfo structs; the list is copied in before the count is read,
+            // and no more than 16 are read back.
             int sw = 16;
             IntPtr dataPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(Models.DeviceInfo)) * sw);
             LoadDll.RpcGetDeviceList(dataPtr, sw);
-            sw = LoadDll.RpcGetDeviceCount();
+            sw = Math.Min(LoadDll.RpcGetDeviceCount(), sw);
             Models.DeviceInfo[] deviceInfo = new Models.DeviceInfo[sw];
             LoggerManager.WriteInfo(String.Format("DeviceListView Devicecount={0}", sw));
             if (sw == 0)

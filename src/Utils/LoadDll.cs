@@ -352,11 +352,10 @@ namespace MouseCrossingUI.Utils
                                         PageNavigate(null, midData);
 
                                         // 最后调用MSG
-                                        Application.Current.Dispatcher.Invoke(new Action(() =>
+                                        Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                                         {
-                                            // Invoke is synchronous and ShowDialog is modal, so
-                                            // this callback stays blocked until the dialog is
-                                            // closed.
+                                            // BeginInvoke queues the modal dialog, so this
+                                            // callback returns without waiting for it.
                                             Utils.Util.GetCurrentResourceDictionary();
 
                                             Dialogs.MyMessageBox msg = new Dialogs.MyMessageBox();
@@ -392,8 +391,7 @@ namespace MouseCrossingUI.Utils
                     }
                     catch(Exception e)
                     {
-                        // Errors in this branch go to the console only, not to the log.
-                        Console.WriteLine(e);
+                        LoggerManager.WriteError("Device CallBack Error " + e.Message);
                     }
                     break;
                 // On page 1 these events only navigate to page 1 again and stop; on page 0 they do

@@ -42,9 +42,8 @@ namespace MouseCrossingUI.ViewModels
         public const uint MAX_HOST_COUNT = 3;
 
         /// <summary>
-        /// Channel index sent to the service for each of the three positions. Each starts at 4 and
-        /// is only overwritten when a thumbnail sits at that position, so an empty position resends
-        /// its last value.
+        /// Channel index sent to the service for each of the three positions. 4 marks a position
+        /// that no thumbnail sits at.
         /// </summary>
         private byte Pos1Index = 4;
         private byte Pos2Index = 4;
@@ -451,7 +450,8 @@ namespace MouseCrossingUI.ViewModels
                 hostInfos[count++] = thumb.GetHostInfo();
             }
 
-            // Takes the first thumbnail found at each position.
+            // Takes the first thumbnail found at each position; an empty position sends 4.
+            Pos1Index = Pos2Index = Pos3Index = 4;
             List<HostInfo> infoOne = hostInfos.Where(a => a.position == CommonType.HOST_DIRECTION_ONE).ToList();
             if(infoOne.Count > 0)
             {

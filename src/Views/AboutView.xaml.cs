@@ -105,9 +105,8 @@ namespace MouseCrossingUI.Views
                     p.StartInfo.FileName = "https://consumer.galvorio.com/cn/support/accessories/wireless-mouse/";
                     break;
                 case "en-US":
-                    p.StartInfo.FileName = "https://consumer.galvorio.com/en/support/accessories/wireless-mouse/";
-                    break;
                 default:
+                    p.StartInfo.FileName = "https://consumer.galvorio.com/en/support/accessories/wireless-mouse/";
                     break;
             }
             p.Start();
@@ -123,9 +122,8 @@ namespace MouseCrossingUI.Views
                     p.StartInfo.FileName = "https://consumer.galvorio.com/cn/support/accessories/wireless-mouse/";
                     break;
                 case "en-US":
-                    p.StartInfo.FileName = "https://consumer.galvorio.com/en/support/accessories/wireless-mouse/";
-                    break;
                 default:
+                    p.StartInfo.FileName = "https://consumer.galvorio.com/en/support/accessories/wireless-mouse/";
                     break;
             }
             p.Start();

@@ -85,7 +85,7 @@ namespace MouseCrossingUI.Views
         }
 
         [DllImport("kernel32.dll", EntryPoint = "SetProcessWorkingSetSize")]
-        public static extern int SetProcessWorkingSetSize(IntPtr process, int minSize, int maxSize);
+        public static extern int SetProcessWorkingSetSize(IntPtr process, IntPtr minSize, IntPtr maxSize);
 
         public static event EventHandler<MidData> PageNavigate;
         private void GoBack(object sender, RoutedEventArgs e)//回退到MainView页面
@@ -106,16 +106,22 @@ namespace MouseCrossingUI.Views
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
+            _storyboard1.Stop();
+            _storyboard2.Stop();
             GC.Collect();
             GC.WaitForPendingFinalizers();
             if (Environment.OSVersion.Platform == PlatformID.Win32NT)
             {
-                SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, -1, -1);
+                using (var process = Process.GetCurrentProcess())
+                    SetProcessWorkingSetSize(process.Handle, (IntPtr)(-1), (IntPtr)(-1));
             }
         }
 
         private void AddDeviceView_OnLoaded(object sender, RoutedEventArgs e)
         {
+            // The view is kept across visits: the animations stopped on unload start again here.
+            _storyboard1.Begin();
+            _storyboard2.Begin();
             if (midData.IsTo)
             {
                 bluetooth_title.Visibility = Visibility.Hidden;

@@ -101,6 +101,7 @@ namespace MouseCrossingUI.Views
             ComboBoxItem item = (sender as ComboBox).SelectedItem as ComboBoxItem;
             if (item.Content==null)
             {
+                UILanguageSetting?.Close();
                 return;
             }
             // Item text comes from this same dictionary through DynamicResource, so the match
@@ -116,6 +117,7 @@ namespace MouseCrossingUI.Views
                 Util.SetSoftCurrentLanguage(1);
                 UILanguageSetting?.SetValue("MouseCrossingUI_Language", "1033");
             }
+            UILanguageSetting?.Close();
 
         }
     }

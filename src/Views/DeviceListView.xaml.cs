@@ -293,7 +293,7 @@ namespace MouseCrossingUI.Views
             // list call has filled it.
             var ptrSz1 = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DeviceInfo))* count);
             LoadDll.RpcGetDeviceList(ptrSz1, count);
-            count = LoadDll.RpcGetDeviceCount();
+            count = Math.Min(LoadDll.RpcGetDeviceCount(), count);
             LogMgr.LoggerManager.WriteInfo($"DeviceListView Devicecount={count}");
             // With no devices, the buffer is freed here because the free at the end is never
             // reached.

@@ -30,7 +30,7 @@ namespace MouseCrossingUI.Views
         public SendMessage sendMessage;
 
         [DllImport("kernel32.dll", EntryPoint = "SetProcessWorkingSetSize")]
-        public static extern int SetProcessWorkingSetSize(IntPtr process, int minSize, int maxSize);
+        public static extern int SetProcessWorkingSetSize(IntPtr process, IntPtr minSize, IntPtr maxSize);
 
 
         #region Event Bubbling
@@ -174,7 +174,8 @@ namespace MouseCrossingUI.Views
             GC.WaitForPendingFinalizers();
             if (Environment.OSVersion.Platform == PlatformID.Win32NT)
             {
-                SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, -1, -1);
+                using (var process = Process.GetCurrentProcess())
+                    SetProcessWorkingSetSize(process.Handle, (IntPtr)(-1), (IntPtr)(-1));
             }
         }
         #endregion

@@ -169,6 +169,8 @@ namespace MouseCrossingUI.Views
         private void LayoutCanvas_OnUnloaded(object sender, RoutedEventArgs e)
         {
             layoutCanvasViewModel.Unloaded();
+            LoadDll.LayoutDataSend -= DataReceived;
+            _storyboard.Stop();
         }
 
         private void TestLayout()
@@ -260,6 +262,7 @@ namespace MouseCrossingUI.Views
             
             // Subscribed on each click. DataReceived removes it again when a HostUpdate arrives.
             LoadDll.LayoutDataSend += DataReceived;
+            StartCloseTimer();
         }
 
         public void StartCloseTimer()
@@ -280,7 +283,9 @@ namespace MouseCrossingUI.Views
                 timer.Stop();
                 timer.Tick -= new EventHandler(TimeTick);
                 ShowMessage();
-                _storyboard.Stop(this);
+                _storyboard.Stop();
+                RectDis.Visibility = Visibility.Collapsed;
+                RefreshButton.Visibility = Visibility.Visible;
                 MainView.Current.RectDis.Visibility = Visibility.Collapsed;
                 MainView.Current.RefreshButton.Visibility = Visibility.Visible;
             }
@@ -322,7 +327,7 @@ namespace MouseCrossingUI.Views
                 {
                     try
                     {
-                        _storyboard.Stop(this);
+                        _storyboard.Stop();
                         RefreshButton.Visibility = Visibility.Visible;
                         RectDis.Visibility = Visibility.Collapsed;
                         LoadDll.LayoutDataSend -= DataReceived;

@@ -437,8 +437,9 @@ namespace MouseCrossingUI.Views
 
         private void StartCloseTimer()
         {
-            // A new timer is made on each call and overwrites the field. StopTimer only reaches
-            // the latest one.
+            // A new timer is made on each call and overwrites the field; the one it replaces is
+            // stopped first, so only the latest fires.
+            timer?.Stop();
             timer = new System.Windows.Threading.DispatcherTimer();
             timer.Interval = TimeSpan.FromSeconds(30);
             timer.Tick += TimeTick;
@@ -611,7 +612,7 @@ namespace MouseCrossingUI.Views
             // RpcGetDeviceList has filled it.
             IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DeviceInfo)) * devicelength);
             LoadDll.RpcGetDeviceList(ptr, devicelength);
-            devicelength = LoadDll.RpcGetDeviceCount();
+            devicelength = Math.Min(LoadDll.RpcGetDeviceCount(), devicelength);
             LoggerManager.WriteInfo($"MainView Devicecount={devicelength}");
             // With no devices the buffer is freed and deviceList keeps whatever it held before,
             // which is null if no list has been read yet.
@@ -818,7 +819,7 @@ namespace MouseCrossingUI.Views
                 {
                     try
                     {
-                        _storyboard.Stop(this);
+                        _storyboard.Stop();
                         RefreshButton.Visibility = System.Windows.Visibility.Visible;
                         RectDis.Visibility = System.Windows.Visibility.Collapsed;
                         LoadDll.LayoutDataSend -= DataReceived;

@@ -29,7 +29,7 @@ namespace MouseCrossingUI.Views
         public bool IsFirstDpiSetting = true;
 
         [DllImport("kernel32.dll")]
-        public static extern int SetProcessWorkingSetSize(IntPtr process, int minSize, int maxSize);
+        public static extern int SetProcessWorkingSetSize(IntPtr process, IntPtr minSize, IntPtr maxSize);
 
         private Color _color;
         public Color Color
@@ -269,7 +269,7 @@ namespace MouseCrossingUI.Views
         {
             if (IsMouse)
             {
-                _storyboard.Stop(this);
+                _storyboard.Stop();
             }
             // Removing the handler releases this view from the static event subscribed in the
             // constructor.
@@ -281,7 +281,8 @@ namespace MouseCrossingUI.Views
                 // Passing -1 for both sizes asks Windows to remove as many pages as it can from
                 // the process working set. The forced collection just before it frees what it can
                 // first.
-                SetProcessWorkingSetSize(System.Diagnostics.Process.GetCurrentProcess().Handle, -1, -1);
+                using (var process = System.Diagnostics.Process.GetCurrentProcess())
+                    SetProcessWorkingSetSize(process.Handle, (IntPtr)(-1), (IntPtr)(-1));
             }
         }
 
@@ -310,7 +311,7 @@ namespace MouseCrossingUI.Views
                 // Here the value sent is normally true, which enables DPI mode.
                 CrossingServiceHelper.WhenServiceReadyRunNoRet(LoadDll.RpcEnableDPI, midData.DeviceInfo.deviceId, IsDPI.IsChecked.HasValue ? (bool)IsDPI.IsChecked : false);
             }
-            LoggerManager.WriteInfo(string.Format("ShortCutview_DeviceId:{0},isCheck:{1}", midData.DeviceInfo.deviceId, IsCross.IsChecked));
+            LoggerManager.WriteInfo(string.Format("ShortCutview_DeviceId:{0},isCheck:{1}", midData.DeviceInfo.deviceId, IsDPI.IsChecked));
             if (IsDPI.IsChecked != null && (bool)IsDPI.IsChecked)
             {
                 IsCross.IsChecked = false;
@@ -328,8 +329,8 @@ namespace MouseCrossingUI.Views
 
         private void Update_OnClick(object sender, RoutedEventArgs e)
         {
-            // The support page is chosen from the thread's UI culture. Only zh-CN and en-US pick a
-            // page.
+            // The support page is chosen from the thread's UI culture: zh-CN gets the Chinese page,
+            // every other culture the English one.
             var cultureStr = Thread.CurrentThread.CurrentUICulture.Name;
             Process process = new Process();
             if (IsMouse)
@@ -340,9 +341,8 @@ namespace MouseCrossingUI.Views
                         process.StartInfo.FileName = ConstantParam.MOUSE_CN_UPDATE_URL;
                         break;
                     case "en-US":
-                        process.StartInfo.FileName = ConstantParam.MOUSE_EN_UPDATE_URL;
-                        break;
                     default:
+                        process.StartInfo.FileName = ConstantParam.MOUSE_EN_UPDATE_URL;
                         break;
                 }
             }
@@ -354,9 +354,8 @@ namespace MouseCrossingUI.Views
                         process.StartInfo.FileName = ConstantParam.KEYBOARD_CN_UPDATE_URL;
                         break;
                     case "en-US":
-                        process.StartInfo.FileName = ConstantParam.KEYBOARD_EN_UPDATE_URL;
-                        break;
                     default:
+                        process.StartInfo.FileName = ConstantParam.KEYBOARD_EN_UPDATE_URL;
                         break;
                 }
             }
