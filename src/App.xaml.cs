@@ -292,20 +292,20 @@ namespace MouseCrossingUI
 
         private void KillUIProcess()
         {
-            var thisp = Process.GetCurrentProcess();
+            var currentProcess = Process.GetCurrentProcess();
             int retry = 0;
             do
             {
-                var arrayProcesss = Process.GetProcessesByName("MouseCrossingUI");
+                var processes = Process.GetProcessesByName("MouseCrossingUI");
 
-                if (arrayProcesss.Length == 1)
+                if (processes.Length == 1)
                 {
                     return;
                 }
                 try
                 {
-                    var oldp = arrayProcesss.FirstOrDefault(o => !o.Id.Equals(thisp.Id));
-                    oldp?.CloseMainWindow();
+                    var oldProcess = processes.FirstOrDefault(o => !o.Id.Equals(currentProcess.Id));
+                    oldProcess?.CloseMainWindow();
                     Thread.Sleep(200);
                 }
                 catch (Exception ex)

@@ -100,7 +100,7 @@ namespace MouseCrossingUI.CrossingHotZone
 
         public const int ZONE_WIN_SIZE = 48;
         public const int THUMB_EDGE_OVERLAP = 8;
-        public const int DECIAML_VAL = 10;
+        public const int DECIMAL_VAL = 10;
 
         /*layout change start*/
         public const double ONE_THUMB_WEIGHT = 0.4;

@@ -90,7 +90,7 @@ namespace MouseCrossingUI.Utils
         /// <summary>
         /// Multiplier in the drag-compare key ChannelIndex * 10 + Direction.
         /// </summary>
-        public const int DECIAML_VAL = 10;
+        public const int DECIMAL_VAL = 10;
 
         public const double ONE_THUMB_WEIGHT = 0.4;
         public const double TWO_THUMB_WEIGHT = 0.33;

@@ -22,7 +22,7 @@ namespace MouseCrossingUI.Utils
         /// callback.
         /// </summary>
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-        public delegate void DeviceCallback(int type, uint deviceID, uint deviceTyp);
+        public delegate void DeviceCallback(int type, uint deviceID, uint deviceType);
 
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
         public delegate void CommonCallback(int type, uint deviceID, uint parameter);

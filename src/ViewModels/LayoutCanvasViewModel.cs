@@ -21,11 +21,11 @@ namespace MouseCrossingUI.ViewModels
 {
     /// <summary>
     /// Holds the thumbnails for the hosts around this device and hands drawing and drag rules to
-    /// the current ILayoutState. OBJECT guards hostItems and the thumbnails' geometry.
+    /// the current ILayoutState. hostItemsLock guards hostItems and the thumbnails' geometry.
     /// </summary>
     public class LayoutCanvasViewModel 
     {
-        private readonly object OBJECT = new object();
+        private readonly object hostItemsLock = new object();
         private ObservableCollection<HostItem> hostItems;
         private ILayoutState currentLayoutState;
         public uint DeviceID;
@@ -52,7 +52,7 @@ namespace MouseCrossingUI.ViewModels
         private LayoutCanvas layoutCanvas;
         private UITimer LayoutTimer;
         /// <summary>
-        /// Keys of the form ChannelIndex * DECIAML_VAL + Direction, captured when a drag starts.
+        /// Keys of the form ChannelIndex * DECIMAL_VAL + Direction, captured when a drag starts.
         /// </summary>
         List<int> hostsInfoBeforeDrag = new List<int>(6);
 
@@ -96,39 +96,39 @@ namespace MouseCrossingUI.ViewModels
         /// </summary>
         public void RequestData()
         {
-            string currentCultrue = Thread.CurrentThread.CurrentUICulture.Name;
+            string currentCulture = Thread.CurrentThread.CurrentUICulture.Name;
             var currentDict = Util.GetCurrentResourceDictionary();
 
             LoggerManager.WriteInfo($"LayoutCanvasViewModel_DeviceId:{DeviceID}");
 
             // Room for four HostInfo records. The buffer is freed on both exit paths.
-            IntPtr intptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(HostInfo)) * 4);
+            IntPtr buffer = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(HostInfo)) * 4);
             LoggerManager.WriteInfo($"RpcGetHostCount START:{DeviceID}");
             int hostCount = LoadDll.RpcGetHostCount(DeviceID);
             // With no hosts, HostList and the thumbnails keep their previous contents.
             if(hostCount == 0)
             {
-                Marshal.FreeHGlobal(intptr);
+                Marshal.FreeHGlobal(buffer);
                 return;
             }
             LoggerManager.WriteInfo($"RpcGetHostCount END:{DeviceID}");
 
             LoggerManager.WriteInfo("RpcGetHostList START");
-            LoadDll.RpcGetHostList(DeviceID, intptr, hostCount);
+            LoadDll.RpcGetHostList(DeviceID, buffer, hostCount);
             HostList = new HostInfo[hostCount];
             for (int i = 0; i < hostCount; i++)
             {
                 // Record i starts i * SizeOf(HostInfo) bytes past the buffer start. For example,
                 // with a 40-byte struct, record 2 is at +80.
-                IntPtr intp = new IntPtr(intptr.ToInt64() + Marshal.SizeOf(typeof(HostInfo)) * i);
-                HostList[i] = (HostInfo)Marshal.PtrToStructure(intp, typeof(HostInfo));
+                IntPtr record = new IntPtr(buffer.ToInt64() + Marshal.SizeOf(typeof(HostInfo)) * i);
+                HostList[i] = (HostInfo)Marshal.PtrToStructure(record, typeof(HostInfo));
                 LoggerManager.WriteInfo($"chanel {i} position:{HostList[i].position}");
 
                 // The entry named "Host" is shown under the local-device label: Chinese for zh-CN,
                 // English for every other culture.
                 if(HostList[i].name.Equals("Host"))
                 {
-                    if(currentCultrue == "zh-CN")
+                    if(currentCulture == "zh-CN")
                     {
                         HostList[i].name = MYHOST_CN;
                     }
@@ -138,7 +138,7 @@ namespace MouseCrossingUI.ViewModels
                     }
                 }
             }
-            Marshal.FreeHGlobal(intptr);
+            Marshal.FreeHGlobal(buffer);
 
             int caseId = -1;
             // The layout case comes from the first record only.
@@ -225,7 +225,7 @@ namespace MouseCrossingUI.ViewModels
                 SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext(Application.Current.Dispatcher));
                 SynchronizationContext.Current.Send(p =>
                 {
-                    lock (OBJECT)
+                    lock (hostItemsLock)
                     {
                         // 绘制缩略图
                         hostItems.Clear();
@@ -254,14 +254,14 @@ namespace MouseCrossingUI.ViewModels
         public HostItem GetHostItemByDirection(int Direction)
         {
             HostItem thumb = null;
-            lock (OBJECT)
+            lock (hostItemsLock)
             {
-                IEnumerable<HostItem> List = from p in hostItems
-                                             where p.Direction == Direction
-                                             select p;
-                if (List.Count() > 0)
+                IEnumerable<HostItem> matches = from p in hostItems
+                                                where p.Direction == Direction
+                                                select p;
+                if (matches.Count() > 0)
                 {
-                    thumb = List.Single();
+                    thumb = matches.Single();
                 }
             }
            
@@ -274,7 +274,7 @@ namespace MouseCrossingUI.ViewModels
         /// <param name="hostItem"></param>
         public void Delete(HostItem hostItem)
         {
-            lock (OBJECT)
+            lock (hostItemsLock)
             {
                 hostItems.Remove(hostItem);
             }
@@ -293,7 +293,7 @@ namespace MouseCrossingUI.ViewModels
         /// <param name="height"></param>
         public void Resize(double width, double height)
         {
-            lock (OBJECT)
+            lock (hostItemsLock)
             {
                 foreach (HostItem hostItem in hostItems)
                 {
@@ -310,7 +310,7 @@ namespace MouseCrossingUI.ViewModels
         /// <param name="centerPoint"></param>
         public void SetPosition(HostItem hostItem, CanvasPoint centerPoint)
         {
-            lock (OBJECT)
+            lock (hostItemsLock)
             {
                 hostItem.Left = centerPoint.XPos - hostItem.Width / 2;
                 hostItem.Top = centerPoint.YPos - hostItem.Height / 2;
@@ -336,7 +336,7 @@ namespace MouseCrossingUI.ViewModels
         /// <param name="hostItem"></param>
         public void StartDrag(HostItem hostItem)
         {
-            lock (OBJECT)
+            lock (hostItemsLock)
             {
                 hostItem.isDragging = true;
                 LogHostInfoBeforeDrag();
@@ -351,7 +351,7 @@ namespace MouseCrossingUI.ViewModels
         /// <param name="topOffset"></param>
         public void Dragging(HostItem hostItem, double leftOffset, double topOffset)
         {
-            lock (OBJECT)
+            lock (hostItemsLock)
             {
                 double currentLeft = hostItem.Left + leftOffset;
                 // Keeps the thumbnail THUMB_EDGE_OVERLAP inside each edge. For example, with
@@ -388,7 +388,7 @@ namespace MouseCrossingUI.ViewModels
         /// <param name="hostItem"></param>
         public void EndDrag(HostItem hostItem)
         {
-            lock (OBJECT)
+            lock (hostItemsLock)
             {
                 hostItem.isDragging = false;
                 currentLayoutState.DragFinish();
@@ -406,8 +406,8 @@ namespace MouseCrossingUI.ViewModels
             foreach (HostItem thumb in hostItems)
             {
                 // For example, channel 2 at direction 3 gives key 23. Keys stay distinct only
-                // while Direction is below DECIAML_VAL.
-                hostsInfoBeforeDrag.Add(thumb.ChannelIndex * CommonType.DECIAML_VAL + thumb.Direction);
+                // while Direction is below DECIMAL_VAL.
+                hostsInfoBeforeDrag.Add(thumb.ChannelIndex * CommonType.DECIMAL_VAL + thumb.Direction);
             }
         }
 
@@ -424,7 +424,7 @@ namespace MouseCrossingUI.ViewModels
 
             foreach (HostItem thumb in hostItems)
             {
-                int key = thumb.ChannelIndex * CommonType.DECIAML_VAL + thumb.Direction;
+                int key = thumb.ChannelIndex * CommonType.DECIMAL_VAL + thumb.Direction;
                 if (!hostsInfoBeforeDrag.Contains(key))
                 {
                     return false;

@@ -78,17 +78,17 @@ namespace MouseCrossingUI.Views
 
             //format to x.x.xx
             swVersion = swVersion.Substring(swVersion.Length - 4);
-            var tmp = "";
+            var formatted = "";
             for (int i = 0; i < swVersion.Length; i++)
             {
                 if (i == 2)
-                    tmp += swVersion[i].ToString();
+                    formatted += swVersion[i].ToString();
                 else
-                    tmp += swVersion[i] + ".";
+                    formatted += swVersion[i] + ".";
             }
-            tmp = tmp.TrimEnd('.');
+            formatted = formatted.TrimEnd('.');
 
-            SoftVersion = tmp;
+            SoftVersion = formatted;
             copyrightText.Text = copyrightText.Text.Replace("{0}", resourceDictionary["setting_page_provider"].ToString())
                                                     .Replace("{1}", "2022")
                                                     .Replace("{2}", "2022");

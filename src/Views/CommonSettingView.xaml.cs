@@ -96,12 +96,12 @@ namespace MouseCrossingUI.Views
         {
             // OpenSubKey returns null when the key is missing; the ?. calls then skip saving,
             // while the language still switches for this session.
-            var UILanguageSetting = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Galvorio\\MouseCrossing", true);
+            var languageKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Galvorio\\MouseCrossing", true);
             var dictionary = Util.GetCurrentResourceDictionary();
             ComboBoxItem item = (sender as ComboBox).SelectedItem as ComboBoxItem;
             if (item.Content==null)
             {
-                UILanguageSetting?.Close();
+                languageKey?.Close();
                 return;
             }
             // Item text comes from this same dictionary through DynamicResource, so the match
@@ -109,15 +109,15 @@ namespace MouseCrossingUI.Views
             if (item.Content.ToString()== dictionary["chinese_language"].ToString())
             {
                 Util.SetSoftCurrentLanguage(0);
-                UILanguageSetting?.SetValue("MouseCrossingUI_Language", "2052");
+                languageKey?.SetValue("MouseCrossingUI_Language", "2052");
 
             }
             if (item.Content.ToString() == dictionary["english_language"].ToString())
             {
                 Util.SetSoftCurrentLanguage(1);
-                UILanguageSetting?.SetValue("MouseCrossingUI_Language", "1033");
+                languageKey?.SetValue("MouseCrossingUI_Language", "1033");
             }
-            UILanguageSetting?.Close();
+            languageKey?.Close();
 
         }
     }

@@ -20,7 +20,7 @@ namespace MouseCrossingUI.Views
     /// </summary>
     public partial class DeviceListView : UserControl, INotifyPropertyChanged
     {
-        private Visibility _deiviceStatus;
+        private Visibility _deviceStatus;
 
 
 
@@ -35,20 +35,20 @@ namespace MouseCrossingUI.Views
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        public Visibility DeiviceStatus
+        public Visibility DeviceStatus
         {
-            get { return _deiviceStatus; }
+            get { return _deviceStatus; }
             set
             {
-                _deiviceStatus = value;
-                OnPropertyChanged(nameof(DeiviceStatus));
+                _deviceStatus = value;
+                OnPropertyChanged(nameof(DeviceStatus));
             }
         }
 
         public DeviceListView()
         {
             InitializeComponent();
-            // The XAML bindings (MenuDtos, DeiviceStatus) resolve against this control's own
+            // The XAML bindings (MenuDtos, DeviceStatus) resolve against this control's own
             // properties.
             DataContext = this;
         }
@@ -68,23 +68,23 @@ namespace MouseCrossingUI.Views
         private void ButtonBase_OnClick(object sender, RoutedEventArgs e)
         {
             //获取deviceid
-            var deviceId = ((sender as Button).Content as StackPanel).Children[3] as TextBlock;
+            var deviceIdText = ((sender as Button).Content as StackPanel).Children[3] as TextBlock;
 
             // Children[3] is the hidden DeviceId TextBlock in the item template (Image, name,
             // Ellipse, id). Reordering the StackPanel's children breaks this lookup.
             var device =
-                deviceList.FirstOrDefault(o => o.deviceId == Convert.ToUInt32(deviceId.Text));
+                deviceList.FirstOrDefault(o => o.deviceId == Convert.ToUInt32(deviceIdText.Text));
             bool isKeyBoard = device.deviceType == 0x10bf;//键盘
-            bool isPKeyBoard = device.deviceType == 0x10c8;
-            var dicContionEnale = CrossingServiceHelper
+            bool isMouse = device.deviceType == 0x10c8;
+            var isNeedUpgrade = CrossingServiceHelper
                 .WhenServiceReadyRunBool(LoadDll.RpcNeedUpgrade,
-                    Convert.ToUInt32(deviceId.Text));
-            LogMgr.LoggerManager.WriteInfo($"isNeedUpgrade:{dicContionEnale} deviceid:{deviceId.Text}");
+                    Convert.ToUInt32(deviceIdText.Text));
+            LogMgr.LoggerManager.WriteInfo($"isNeedUpgrade:{isNeedUpgrade} deviceid:{deviceIdText.Text}");
             // The upgrade check comes before navigation, so a device that needs an upgrade never
             // opens its settings page from here.
-            if (dicContionEnale)
+            if (isNeedUpgrade)
             {
-                Util.IsCanCrossShowDialog(isPKeyBoard, isKeyBoard);
+                Util.IsCanCrossShowDialog(isMouse, isKeyBoard);
             }
             else if (device.deviceType == 0x10bf)//键盘进入键盘页面
             {
@@ -291,31 +291,31 @@ namespace MouseCrossingUI.Views
             var count = 16;
             // The buffer holds 16 DeviceInfo records. The device count is only asked for after the
             // list call has filled it.
-            var ptrSz1 = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DeviceInfo))* count);
-            LoadDll.RpcGetDeviceList(ptrSz1, count);
+            var buffer = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DeviceInfo))* count);
+            LoadDll.RpcGetDeviceList(buffer, count);
             count = Math.Min(LoadDll.RpcGetDeviceCount(), count);
             LogMgr.LoggerManager.WriteInfo($"DeviceListView Devicecount={count}");
             // With no devices, the buffer is freed here because the free at the end is never
             // reached.
             if (count == 0)
             {
-                Marshal.FreeHGlobal(ptrSz1);
-                DeiviceStatus = Visibility.Visible;
+                Marshal.FreeHGlobal(buffer);
+                DeviceStatus = Visibility.Visible;
                 return false;
             }
 
-            DeiviceStatus = Visibility.Collapsed;
+            DeviceStatus = Visibility.Collapsed;
 
 
             deviceList = new DeviceInfo[count];
 
             //用于存放已连接未配对鼠标索引
-            var online_MouseIndex1List = new List<int>();
+            var offlineMouseIndexList = new List<int>();
             //用于存放已连接已配对鼠标索引
-            var online_MouseIndex2List = new List<int>();
+            var onlineMouseIndexList = new List<int>();
 
             //用于存放键盘的索引
-            var keyboard_IndexList = new List<int>();
+            var keyboardIndexList = new List<int>();
 
             
 
@@ -324,24 +324,24 @@ namespace MouseCrossingUI.Views
             {
                 // Record i starts at i × SizeOf(DeviceInfo) bytes from the buffer start. For
                 // example, with a 40-byte record, index 2 sits at offset 80.
-                var pointer = new IntPtr(ptrSz1.ToInt64() + Marshal.SizeOf(typeof(DeviceInfo))* i);
+                var pointer = new IntPtr(buffer.ToInt64() + Marshal.SizeOf(typeof(DeviceInfo))* i);
                 deviceList[i] = (DeviceInfo)Marshal.PtrToStructure(pointer, typeof(DeviceInfo));
 
                 //如果为键盘索引
                 if (deviceList[i].deviceType == 0x10bf)
                 {
                     
-                    keyboard_IndexList.Add(i);
+                    keyboardIndexList.Add(i);
                 }
                 else if(deviceList[i].deviceType == 0x10bc || deviceList[i].deviceType == 0x10c4||deviceList[i].deviceType == 0x10c8)
                 {
                     if (deviceList[i].onlineStatus) //判断是否在线
                     {
-                        online_MouseIndex2List.Add(i);
+                        onlineMouseIndexList.Add(i);
                     }
                     else
                     {
-                        online_MouseIndex1List.Add(i);
+                        offlineMouseIndexList.Add(i);
                     }
                 }
             }
@@ -353,23 +353,23 @@ namespace MouseCrossingUI.Views
             var tempList = new DeviceInfo[count];
 
             //在线已配对
-            for (var i = 0; i < online_MouseIndex2List.Count; i++)
-                tempList[i] = deviceList[online_MouseIndex2List[i]];
+            for (var i = 0; i < onlineMouseIndexList.Count; i++)
+                tempList[i] = deviceList[onlineMouseIndexList[i]];
 
             //在线未配对
-            for (var i = 0; i < online_MouseIndex1List.Count; i++)
-                tempList[online_MouseIndex2List.Count + i] = deviceList[online_MouseIndex1List[i]];
+            for (var i = 0; i < offlineMouseIndexList.Count; i++)
+                tempList[onlineMouseIndexList.Count + i] = deviceList[offlineMouseIndexList[i]];
 
             //键盘
-            for (var i = 0; i < keyboard_IndexList.Count; i++)
-                tempList[online_MouseIndex2List.Count + online_MouseIndex1List.Count + i] =
-                    deviceList[keyboard_IndexList[i]];
+            for (var i = 0; i < keyboardIndexList.Count; i++)
+                tempList[onlineMouseIndexList.Count + offlineMouseIndexList.Count + i] =
+                    deviceList[keyboardIndexList[i]];
 
             deviceList = tempList;
             // Hidden, like Collapsed, keeps the empty-list text invisible, but it still reserves
             // the text's layout space.
-            DeiviceStatus = Visibility.Hidden;
-            Marshal.FreeHGlobal(ptrSz1);
+            DeviceStatus = Visibility.Hidden;
+            Marshal.FreeHGlobal(buffer);
             return true;
         }
 

@@ -44,8 +44,8 @@ namespace MouseCrossingUI.Views
 
         private void Thumb_OnDragCompleted(object sender, DragCompletedEventArgs e)
         {
-            double thumbXPositon = Canvas.GetLeft(myThumb);
-            SetThumbPositionByPos(thumbXPositon);
+            double thumbXPosition = Canvas.GetLeft(myThumb);
+            SetThumbPositionByPos(thumbXPosition);
 
             if (Canvas.GetLeft(myThumb) - WIDTH_ACTUAL < 0)
             {
@@ -115,31 +115,31 @@ namespace MouseCrossingUI.Views
 
 
         //根据Thumb的x坐标确定dpi档位
-        private void SetThumbPositionByPos(double thumbXPositon)
+        private void SetThumbPositionByPos(double thumbXPosition)
         {
             double leftFirstEllipsePos = (double) Elltag1.GetValue(Canvas.LeftProperty) / 2 - myThumb.ActualWidth / 2;
 
-            if (thumbXPositon < leftFirstEllipsePos)
+            if (thumbXPosition < leftFirstEllipsePos)
             {
                 Canvas.SetLeft(myThumb, ZERO_WIDTH);
                 dpiAdjustViewModel.SetCurrentValue(Dpi.First);
             }
 
-            if (thumbXPositon > leftFirstEllipsePos &&
-                thumbXPositon < leftFirstEllipsePos + (double) Elltag1.GetValue(Canvas.LeftProperty))
+            if (thumbXPosition > leftFirstEllipsePos &&
+                thumbXPosition < leftFirstEllipsePos + (double) Elltag1.GetValue(Canvas.LeftProperty))
             {
                 Canvas.SetLeft(myThumb, (double) Elltag1.GetValue(Canvas.LeftProperty) - myThumb.ActualWidth / 4);
                 dpiAdjustViewModel.SetCurrentValue(Dpi.Second);
             }
 
-            if (thumbXPositon > leftFirstEllipsePos + (double) Elltag1.GetValue(Canvas.LeftProperty) &&
-                thumbXPositon < leftFirstEllipsePos + (double) Elltag2.GetValue(Canvas.LeftProperty))
+            if (thumbXPosition > leftFirstEllipsePos + (double) Elltag1.GetValue(Canvas.LeftProperty) &&
+                thumbXPosition < leftFirstEllipsePos + (double) Elltag2.GetValue(Canvas.LeftProperty))
             {
                 Canvas.SetLeft(myThumb, (double) Elltag2.GetValue(Canvas.LeftProperty) - myThumb.ActualWidth / 4);
                 dpiAdjustViewModel.SetCurrentValue(Dpi.Third);
             }
 
-            if (thumbXPositon > leftFirstEllipsePos + (double) Elltag2.GetValue(Canvas.LeftProperty))
+            if (thumbXPosition > leftFirstEllipsePos + (double) Elltag2.GetValue(Canvas.LeftProperty))
             {
                 Canvas.SetLeft(myThumb, (double) Elltag3.GetValue(Canvas.LeftProperty) - myThumb.ActualWidth / 4);
                 dpiAdjustViewModel.SetCurrentValue(Dpi.Fourth);

@@ -93,7 +93,7 @@ namespace MouseCrossingUI.Views
         private Storyboard _storyboard;
         private DeviceInfo[] deviceList;
         bool selectAutoStart = false;
-        public void EnterControl_Click_1(object sender, RoutedEventArgs e)
+        public void EnterControl_Click(object sender, RoutedEventArgs e)
         {
             CrossingServiceHelper.WhenServiceReadyRun(LoadDll.RpcSetAutoStartFlag, selectAutoStart);
             if (Properties.Settings.Default.IsGreenHand)

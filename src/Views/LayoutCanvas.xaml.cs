@@ -215,11 +215,11 @@ namespace MouseCrossingUI.Views
                 // named by i padded to four digits, e.g. "0003".
                 for (int i = 0; i < 360 / 5; i += 3)
                 {
-                    var temString = String.Format("{0:0000}", i);
+                    var name = String.Format("{0:0000}", i);
                     var objectAnimation = new ObjectAnimationUsingKeyFrames();
                     var image = new BitmapImage();
                     image.BeginInit();
-                    image.UriSource = new Uri(@"pack://application:,,,/MouseCrossingUI;component/Asserts/loading/loading 24dp_" + temString + ".png");
+                    image.UriSource = new Uri(@"pack://application:,,,/MouseCrossingUI;component/Asserts/loading/loading 24dp_" + name + ".png");
                     image.CacheOption = BitmapCacheOption.OnLoad;
                     image.EndInit();
                     var imageBrush = new ImageBrush(image);

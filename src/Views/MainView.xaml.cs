@@ -607,29 +607,29 @@ namespace MouseCrossingUI.Views
         private void ReloadService()
         {
             LoggerManager.WriteInfo($"Start Mainview ReloadService");
-            int devicelength = 16;
+            int deviceCount = 16;
             // The buffer always holds 16 DeviceInfo entries. The count is read only after
             // RpcGetDeviceList has filled it.
-            IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DeviceInfo)) * devicelength);
-            LoadDll.RpcGetDeviceList(ptr, devicelength);
-            devicelength = Math.Min(LoadDll.RpcGetDeviceCount(), devicelength);
-            LoggerManager.WriteInfo($"MainView Devicecount={devicelength}");
+            IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DeviceInfo)) * deviceCount);
+            LoadDll.RpcGetDeviceList(ptr, deviceCount);
+            deviceCount = Math.Min(LoadDll.RpcGetDeviceCount(), deviceCount);
+            LoggerManager.WriteInfo($"MainView Devicecount={deviceCount}");
             // With no devices the buffer is freed and deviceList keeps whatever it held before,
             // which is null if no list has been read yet.
-            if (devicelength == 0)
+            if (deviceCount == 0)
             {
                 Marshal.FreeHGlobal(ptr);
                 return;
             }
-            DeviceInfo[] list = new DeviceInfo[devicelength];
+            DeviceInfo[] list = new DeviceInfo[deviceCount];
             // deviceList points at the same array that the loop below fills, so it is complete
             // once the loop ends.
             deviceList = list;
-            for (int i = 0; i < devicelength; i++)
+            for (int i = 0; i < deviceCount; i++)
             {
                 // Entry i starts i * SizeOf(DeviceInfo) bytes past the buffer start.
-                IntPtr temp = new IntPtr(ptr.ToInt64() + Marshal.SizeOf(typeof(DeviceInfo)) * (i));
-                list[i] = (DeviceInfo)Marshal.PtrToStructure(temp, typeof(DeviceInfo));
+                IntPtr element = new IntPtr(ptr.ToInt64() + Marshal.SizeOf(typeof(DeviceInfo)) * (i));
+                list[i] = (DeviceInfo)Marshal.PtrToStructure(element, typeof(DeviceInfo));
             }
             Marshal.FreeHGlobal(ptr);
         }
@@ -847,14 +847,14 @@ namespace MouseCrossingUI.Views
                 {
                     string name = string.Format("{0:0000}", i);
                     var animation = new ObjectAnimationUsingKeyFrames();
-                    BitmapImage haveColorImage22 = new BitmapImage();
-                    haveColorImage22.BeginInit();
-                    haveColorImage22.UriSource = new Uri("pack://application:,,,/MouseCrossingUI;component/Asserts/loading/loading 24dp_" + name + ".png");
+                    BitmapImage frameImage = new BitmapImage();
+                    frameImage.BeginInit();
+                    frameImage.UriSource = new Uri("pack://application:,,,/MouseCrossingUI;component/Asserts/loading/loading 24dp_" + name + ".png");
                     // OnLoad decodes each image at EndInit, so the frames are ready before the
                     // animation first plays.
-                    haveColorImage22.CacheOption = BitmapCacheOption.OnLoad;
-                    haveColorImage22.EndInit();
-                    ImageBrush imageBrush = new ImageBrush(haveColorImage22);
+                    frameImage.CacheOption = BitmapCacheOption.OnLoad;
+                    frameImage.EndInit();
+                    ImageBrush imageBrush = new ImageBrush(frameImage);
                     var keyFrame = new DiscreteObjectKeyFrame();
                     keyFrame.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds(i * REFRESHTIME));
                     keyFrame.Value = imageBrush;

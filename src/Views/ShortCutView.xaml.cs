@@ -163,29 +163,29 @@ namespace MouseCrossingUI.Views
             }
             else if (dpiInfo.tagName.Equals("UpdateDpiValue"))
             {
-                ViewModels.Dpi drag = 0;
+                ViewModels.Dpi dpi = 0;
                 // Values 1 to 3 map to Second to Fourth, and any other value maps to First.
                 switch (dpiInfo.dpiValue)
                 {
                     case 0x01:
-                        drag = ViewModels.Dpi.Second;
+                        dpi = ViewModels.Dpi.Second;
                         break;
                     case 0x02:
-                        drag = ViewModels.Dpi.Third;
+                        dpi = ViewModels.Dpi.Third;
                         break;
                     case 0x03:
-                        drag = ViewModels.Dpi.Fourth;
+                        dpi = ViewModels.Dpi.Fourth;
                         break;
                     default:
-                        drag = ViewModels.Dpi.First;
+                        dpi = ViewModels.Dpi.First;
                         break;
                 }
                 Application.Current.Dispatcher.Invoke(()=>
                 {
                     // DpiChange holds a DpiAdjustView only when the constructor took the mouse
                     // branch.
-                    var Dpi = (DpiAdjustView)DpiChange.Content;
-                    Dpi.SetThumbPositionByCallBack(drag);
+                    var dpiView = (DpiAdjustView)DpiChange.Content;
+                    dpiView.SetThumbPositionByCallBack(dpi);
                 });
             }
         }
