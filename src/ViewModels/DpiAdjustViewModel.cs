@@ -78,7 +78,7 @@ namespace MouseCrossingUI.ViewModels
             if (gear == -1)
             {
                 LoggerManager.WriteInfo(string.Format("FUNCTION RpcGetDPIValue START:{0}", midData.DeviceInfo.deviceId));
-                gear = (int)CrossingServiceHelper.WhenServiceReadyRunInt(LoadDll.RpcGetDPIValue, midData.DeviceInfo.deviceId);
+                gear = CrossingServiceHelper.WhenServiceReadyRunInt(LoadDll.RpcGetDPIValue, midData.DeviceInfo.deviceId);
                 LoggerManager.WriteInfo($"CURRENT DEVICE ID IS :{midData.DeviceInfo.deviceId}" + "FUNCTION RpcGetDPIValue IS RUN");
             }
             switch (gear)

@@ -140,9 +140,8 @@ namespace MouseCrossingUI.ViewModels
             }
             Marshal.FreeHGlobal(buffer);
 
-            int caseId = -1;
             // The layout case comes from the first record only.
-            caseId = HostList[0].layoutCaseId;
+            int caseId = HostList[0].layoutCaseId;
 
             LoggerManager.WriteInfo($"CaseId:{HostList[0].layoutCaseId}");
 
@@ -455,19 +454,19 @@ namespace MouseCrossingUI.ViewModels
             List<HostInfo> infoOne = hostInfos.Where(a => a.position == CommonType.HOST_DIRECTION_ONE).ToList();
             if(infoOne.Count > 0)
             {
-                Pos1Index = hostInfos.Where(a => a.position == CommonType.HOST_DIRECTION_ONE).ToList()[0].index;
+                Pos1Index = infoOne[0].index;
             }
 
             List<HostInfo> infoTwo = hostInfos.Where(a => a.position == CommonType.HOST_DIRECTION_TWO).ToList();
             if(infoTwo.Count > 0)
             {
-                Pos2Index = hostInfos.Where(a => a.position == CommonType.HOST_DIRECTION_TWO).ToList()[0].index;
+                Pos2Index = infoTwo[0].index;
             }
 
             List<HostInfo> infoThree = hostInfos.Where(a => a.position == CommonType.HOST_DIRECTION_THREE).ToList();
             if(infoThree.Count > 0)
             {
-                Pos3Index = hostInfos.Where(a => a.position == CommonType.HOST_DIRECTION_THREE).ToList()[0].index;
+                Pos3Index = infoThree[0].index;
             }
 
             // The LayoutTimer callback does the upload and reads Pos1Index through Pos3Index at

@@ -65,7 +65,6 @@ namespace MouseCrossingUI.Views
         private void Thumb_OnDragDelta(object sender, DragDeltaEventArgs e)
         {
             Thumb thumb = (Thumb) sender;
-            double top = Canvas.GetTop(thumb) + e.VerticalChange;
             double left = Canvas.GetLeft(thumb) + e.HorizontalChange;
             if (left <= 0)
             {

@@ -15,7 +15,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using static MouseCrossingUI.Views .IndexView;
 
 namespace MouseCrossingUI.Views
 {

@@ -63,7 +63,6 @@ namespace MouseCrossingUI.Views
             if (!(sender is Thumb thumb)) return;
             if (!(thumb.DataContext is HostItem hostItem)) return;
 
-            dt = DateTime.Now;
             layoutCanvasViewModel.StartDrag(hostItem);
         }
 
@@ -83,31 +82,20 @@ namespace MouseCrossingUI.Views
             }
         }
 
-        const int MILLIS_UNIT = 10000;
         const int CLICK_THUMB_TIME_DELTA_MILLIS = 1 * 1000;
         const int CLICK_THUMB_TIME_COMPLETE_MILLIS = 200;
         long dragDeltaTimeInterval = 0;
-        DateTime dt;
         private void Thumb_DragCompleted(object sender, DragCompletedEventArgs e)
         {
-            var v = DateTime.Now - dt;
-            v.TotalSeconds.ToString();
-
             if (!(sender is Thumb thumb)) return;
             if (!(thumb.DataContext is HostItem hostItem)) return;
-            DateTime dt3 = DateTime.Now;
             layoutCanvasViewModel.EndDrag(hostItem);
-            DateTime dt4 = DateTime.Now;
-            var v1 = dt4 - dt3;
-            v1.TotalSeconds.ToString();
-            // MILLIS_UNIT is ticks per millisecond (10000). The hot zone is shown again on release
+            // The hot zone is shown again on release
             // only if more than 200 ms have passed since the last refresh during the drag.
-            if ((DateTime.Now.Ticks - dragDeltaTimeInterval)/MILLIS_UNIT > CLICK_THUMB_TIME_COMPLETE_MILLIS)
+            if ((DateTime.Now.Ticks - dragDeltaTimeInterval)/TimeSpan.TicksPerMillisecond > CLICK_THUMB_TIME_COMPLETE_MILLIS)
             {
                 layoutCanvasViewModel?.DragShowHostHotZone();
             }
-            var v2 = (DateTime.Now - dt4);
-            v2.TotalSeconds.ToString();
         }
 
         private void MenuItemDelete_Click(object sender, RoutedEventArgs e)

@@ -237,11 +237,10 @@ namespace MouseCrossingUI.Views
                     }
                     // Main windows are restored and kept on top so that the dialog is not hidden
                     // behind other windows.
-                    foreach (MainWindow o in System.Windows.Application.Current.Windows.OfType<MainWindow>())
+                    foreach (MainWindow window in System.Windows.Application.Current.Windows.OfType<MainWindow>())
                     {
-                        MainWindow e = (MainWindow)o;
-                        e.WindowState = System.Windows.WindowState.Normal;
-                        e.Topmost = true;
+                        window.WindowState = System.Windows.WindowState.Normal;
+                        window.Topmost = true;
                     }
                     ret = Dialogs.MyMessageBox.ShowDialog("");
                 });
@@ -255,9 +254,9 @@ namespace MouseCrossingUI.Views
                 }
                 System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
-                    foreach (MainWindow e in System.Windows.Application.Current.Windows.OfType<MainWindow>())
+                    foreach (MainWindow window in System.Windows.Application.Current.Windows.OfType<MainWindow>())
                     {
-                        e.Topmost = false;
+                        window.Topmost = false;
                     }
                 });
             });   

@@ -144,7 +144,6 @@ namespace MouseCrossingUI.Views
         /// </summary>
         private void UpdateUI(object sender, object obj)
         {
-            var currentThreadName = Thread.CurrentThread.Name;
             DpiInfo dpiInfo = (DpiInfo)obj;
             if (dpiInfo.deviceId != midData.DeviceInfo.deviceId)
             {
@@ -157,7 +156,7 @@ namespace MouseCrossingUI.Views
                     // A value of 1 means DPI mode, and anything else means cross-device mode.
                     // Because IsFirstDpiSetting is already false here, the Checked handlers send
                     // RpcEnableDPI with the state that was just received.
-                    IsDPI.IsChecked = dpiInfo.dpiValue == 0x01 ? true : false;
+                    IsDPI.IsChecked = dpiInfo.dpiValue == 0x01;
                     IsCross.IsChecked = !IsDPI.IsChecked; 
                 });
             }
