@@ -328,7 +328,7 @@ namespace MouseCrossingUI.Utils
                             }
                             NavigateHostUpdate();
                         }
-                        else if (deviceType == 4292 || deviceType == 4296)
+                        else if (deviceType == PermissionDevice.轻量右屏 || deviceType == PermissionDevice.轻量左屏)
                         {
                            
                             // Types 4292 and 4296 also show the offline dialog when the current

@@ -75,7 +75,7 @@ namespace MouseCrossingUI.Views
             var device =
                 deviceList.FirstOrDefault(o => o.deviceId == Convert.ToUInt32(deviceIdText.Text));
             bool isKeyBoard = device.deviceType == 0x10bf;//键盘
-            bool isMouse = device.deviceType == 0x10c8;
+            bool isMouse = device.deviceType == PermissionDevice.轻量左屏;
             var isNeedUpgrade = CrossingServiceHelper
                 .WhenServiceReadyRunBool(LoadDll.RpcNeedUpgrade,
                     Convert.ToUInt32(deviceIdText.Text));
@@ -119,7 +119,7 @@ namespace MouseCrossingUI.Views
             // reuses the image and enabled state left by the previous entry.
             for (var i = 0; i < deviceList.Length; i++)
             {
-                if (deviceList[i].deviceType == 0x10bc)//cd23
+                if (deviceList[i].deviceType == PermissionDevice.标准双屏)//cd23
                 {
                     // Only the exact culture name "zh-CN" gets the Chinese name. Every other
                     // culture, including other Chinese ones, gets the English name.
@@ -168,7 +168,7 @@ namespace MouseCrossingUI.Views
                     }
                 }
 
-                if (deviceList[i].deviceType == 0x10c4 || deviceList[i].deviceType == 0x10c8)
+                if (deviceList[i].deviceType == PermissionDevice.轻量右屏 || deviceList[i].deviceType == PermissionDevice.轻量左屏)
                 {
                     url = "../Asserts/CD26/ID/CD26_Default.png";
 
@@ -333,7 +333,7 @@ namespace MouseCrossingUI.Views
                     
                     keyboardIndexList.Add(i);
                 }
-                else if(deviceList[i].deviceType == 0x10bc || deviceList[i].deviceType == 0x10c4||deviceList[i].deviceType == 0x10c8)
+                else if(deviceList[i].deviceType == PermissionDevice.标准双屏 || deviceList[i].deviceType == PermissionDevice.轻量右屏||deviceList[i].deviceType == PermissionDevice.轻量左屏)
                 {
                     if (deviceList[i].onlineStatus) //判断是否在线
                     {

@@ -113,7 +113,7 @@ namespace MouseCrossingUI.Views
             int num = 0, deviceIndex = 0;
             for (int i = 0; i < deviceList.Length; i++)
             {
-                if (deviceList[i].deviceType == 0x10C8 || deviceList[i].deviceType == 0x10C4 || deviceList[i].deviceType == 0x10BC)
+                if (deviceList[i].deviceType == PermissionDevice.轻量左屏 || deviceList[i].deviceType == PermissionDevice.轻量右屏 || deviceList[i].deviceType == PermissionDevice.标准双屏)
                 {
                     if (deviceList[i].onlineStatus)
                     {
@@ -123,7 +123,7 @@ namespace MouseCrossingUI.Views
                 }
             }
             bool isNeedUpgrade = CrossingServiceHelper.WhenServiceReadyRunBool(LoadDll.RpcNeedUpgrade, deviceList[deviceIndex].deviceId);
-            bool isMouse = deviceList[deviceIndex].deviceType == 0x10C8;
+            bool isMouse = deviceList[deviceIndex].deviceType == PermissionDevice.轻量左屏;
 
             LoggerManager.WriteInfo($"isNeedUpgrade:{isNeedUpgrade} deviceid:{deviceList[deviceIndex].deviceId}");
             if (num == 1 & isNeedUpgrade == true)

@@ -519,7 +519,7 @@ namespace MouseCrossingUI.Views
             switch (_deviceType)
             {
 
-                case 4284:
+                case PermissionDevice.标准双屏:
                     ShortCutVisibility = Visibility.Collapsed;
                     // The culture match is exact, so any culture other than "zh-CN" gets the
                     // English name.
@@ -532,8 +532,8 @@ namespace MouseCrossingUI.Views
                         DeviceName = "GALVORIO Bluetooth Mouse(2nd Generation)";
                     }
                     break;
-                case 4292:
-                case 4296:
+                case PermissionDevice.轻量右屏:
+                case PermissionDevice.轻量左屏:
                     ShortCutVisibility = Visibility.Visible;
                     if (UICultureName == "zh-CN")
                     {
@@ -714,7 +714,7 @@ namespace MouseCrossingUI.Views
                 switch (_deviceType)
                 {
 
-                    case 4284:
+                    case PermissionDevice.标准双屏:
                         if (UICultureName == "zh-CN")
                         {
                             process.StartInfo.FileName = "https://consumer.galvorio.com/cn/support/accessories/bluetooth-mouse-2nd-generation/";
@@ -724,8 +724,8 @@ namespace MouseCrossingUI.Views
                             process.StartInfo.FileName = "https://consumer.galvorio.com/en/support/accessories/bluetooth-mouse-2nd-generation/";
                         }
                         break;
-                    case 4292:
-                    case 4296:
+                    case PermissionDevice.轻量右屏:
+                    case PermissionDevice.轻量左屏:
                         if (UICultureName == "zh-CN")
                         {
                             process.StartInfo.FileName = "https://consumer.galvorio.com/cn/support/accessories/wireless-mouse/";
@@ -762,7 +762,7 @@ namespace MouseCrossingUI.Views
                 switch (_deviceType)
                 {
 
-                    case 4284:
+                    case PermissionDevice.标准双屏:
                         if (UICultureName == "zh-CN")
                         {
                             process.StartInfo.FileName = "https://consumer.galvorio.com/cn/support/accessories/bluetooth-mouse-2nd-generation/";
@@ -772,8 +772,8 @@ namespace MouseCrossingUI.Views
                             process.StartInfo.FileName = "https://consumer.galvorio.com/en/support/accessories/bluetooth-mouse-2nd-generation/";
                         }
                         break;
-                    case 4292:
-                    case 4296:
+                    case PermissionDevice.轻量右屏:
+                    case PermissionDevice.轻量左屏:
                         if (UICultureName == "zh-CN")
                         {
                             process.StartInfo.FileName = "https://consumer.galvorio.com/cn/support/accessories/wireless-mouse/";
