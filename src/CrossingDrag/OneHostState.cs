@@ -51,7 +51,7 @@ namespace MouseCrossingUI.CrossingDrag
 
     public int GetHostNum()
     {
-        return 1;
+        return CommonType.ONE_THUMB_NUM;
     }
 
     public void ShowLocalThumbHotZone()

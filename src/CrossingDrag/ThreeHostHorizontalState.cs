@@ -2,6 +2,7 @@ using MouseCrossingUI.CrossingDrag;
 using MouseCrossingUI.CrossingHotZone;
 using MouseCrossingUI.Models;
 using MouseCrossingUI.Utils;
+using CommonType = MouseCrossingUI.CrossingHotZone.CommonType;
 using MouseCrossingUI.Utils.LogMgr;
 using MouseCrossingUI.ViewModels;
 
@@ -141,7 +142,7 @@ namespace MouseCrossingUI.CrossingDrag
             if ((draggedhostTwo.centerPoint.YPos < context.CanvasCenter.YPos - thumbHeight / 2 // 第2个host的y坐标小于 y中心点 - h/2
                     && draggedhostTwo.centerPoint.XPos <= context.CanvasCenter.XPos)     // 第2个host的x坐标小于x中心点
                 ||(draggedhostTwo.centerPoint.YPos < context.CanvasCenter.YPos - thumbHeight / 6
-                    && draggedhostTwo.centerPoint.XPos <= context.CanvasCenter.XPos - thumbWidth/2-8))
+                    && draggedhostTwo.centerPoint.XPos <= context.CanvasCenter.XPos - thumbWidth/2 - CommonType.THUMB_INTERVAL))
             {
                 // In all four exits the dragged item takes RIGHT and old RIGHT takes MIDDLE, while
                 // old LEFT keeps LEFT.
@@ -153,7 +154,7 @@ namespace MouseCrossingUI.CrossingDrag
             else if ((draggedhostTwo.centerPoint.YPos > context.CanvasCenter.YPos + thumbHeight / 2 // 第2个host的y坐标大于 y中心点 +  h/2
                     && draggedhostTwo.centerPoint.XPos <= context.CanvasCenter.XPos)
                 ||(draggedhostTwo.centerPoint.YPos > context.CanvasCenter.YPos + thumbHeight / 6
-                    && draggedhostTwo.centerPoint.XPos <= context.CanvasCenter.XPos - thumbWidth/2-8))
+                    && draggedhostTwo.centerPoint.XPos <= context.CanvasCenter.XPos - thumbWidth/2 - CommonType.THUMB_INTERVAL))
             {
                 draggedhostTwo.Direction = HostItem.RIGHT;
                 hostThree.Direction = HostItem.MIDDLE;
@@ -163,7 +164,7 @@ namespace MouseCrossingUI.CrossingDrag
             else if ((draggedhostTwo.centerPoint.YPos < context.CanvasCenter.YPos - thumbHeight / 2 // 第2个host的y坐标小于 y中心点 - h/2
                     && draggedhostTwo.centerPoint.XPos > context.CanvasCenter.XPos)            // 第2个host的x坐标大于x中心点
                 ||(draggedhostTwo.centerPoint.YPos < context.CanvasCenter.YPos - thumbHeight / 6
-                    && draggedhostTwo.centerPoint.XPos > context.CanvasCenter.XPos + thumbWidth/2+8))
+                    && draggedhostTwo.centerPoint.XPos > context.CanvasCenter.XPos + thumbWidth/2 + CommonType.THUMB_INTERVAL))
             {
                 draggedhostTwo.Direction = HostItem.RIGHT;
                 hostThree.Direction = HostItem.MIDDLE;
@@ -174,7 +175,7 @@ namespace MouseCrossingUI.CrossingDrag
             else if ((draggedhostTwo.centerPoint.YPos > context.CanvasCenter.YPos + thumbHeight / 2
                     && draggedhostTwo.centerPoint.XPos > context.CanvasCenter.XPos)
                 ||(draggedhostTwo.centerPoint.YPos > context.CanvasCenter.YPos + thumbHeight / 6
-                    && draggedhostTwo.centerPoint.XPos > context.CanvasCenter.XPos + thumbWidth/2+8))
+                    && draggedhostTwo.centerPoint.XPos > context.CanvasCenter.XPos + thumbWidth/2 + CommonType.THUMB_INTERVAL))
             {
                 draggedhostTwo.Direction = HostItem.RIGHT;
                 hostThree.Direction = HostItem.MIDDLE;
@@ -186,12 +187,12 @@ namespace MouseCrossingUI.CrossingDrag
                 // CanvasCenter.X − thumbWidth/2 − 8 is the LEFT thumb's right edge, because that
                 // thumb's center sits thumbWidth + 8 left of CanvasCenter. Short of either edge
                 // nothing is swapped and the others are only re-snapped.
-                if(draggedhostTwo.centerPoint.XPos <= context.CanvasCenter.XPos - thumbWidth/2-8)
+                if(draggedhostTwo.centerPoint.XPos <= context.CanvasCenter.XPos - thumbWidth/2 - CommonType.THUMB_INTERVAL)
                 {
                     draggedhostTwo.Direction = HostItem.LEFT;
                     hostOne.Direction = HostItem.MIDDLE;
                 }
-                else if(draggedhostTwo.centerPoint.XPos >= context.CanvasCenter.XPos + thumbWidth/2+8)
+                else if(draggedhostTwo.centerPoint.XPos >= context.CanvasCenter.XPos + thumbWidth/2 + CommonType.THUMB_INTERVAL)
                 {
                     draggedhostTwo.Direction = HostItem.RIGHT;
                     hostThree.Direction = HostItem.MIDDLE;
@@ -270,7 +271,7 @@ namespace MouseCrossingUI.CrossingDrag
 
             // With thumbWidth 280 the centers are at CanvasCenter.X −288, 0 and +288, which leaves
             // 8 between thumb edges.
-            CanvasPoint halfDis = new CanvasPoint(thumbWidth + 8, 0); // thumb宽度 + 8
+            CanvasPoint halfDis = new CanvasPoint(thumbWidth + CommonType.THUMB_INTERVAL, 0); // thumb宽度 + 8
             if (!hostOne.isDragging)
             {
                 context.SetPosition(hostOne, context.CanvasCenter - halfDis);
@@ -293,8 +294,8 @@ namespace MouseCrossingUI.CrossingDrag
         {
             if (resize)
             {
-                thumbWidth = context.CanvasWidth * 0.28;
-                thumbHeight = context.CanvasHeight * 0.28;
+                thumbWidth = context.CanvasWidth * CommonType.THREE_THUMB_WEIGHT;
+                thumbHeight = context.CanvasHeight * CommonType.THREE_THUMB_WEIGHT;
                 // 每个host的宽高变化
                 context.Resize(thumbWidth, thumbHeight);
             }
@@ -317,12 +318,12 @@ namespace MouseCrossingUI.CrossingDrag
 
         public int GetLayoutType()
         {
-            return 3;
+            return CommonType.HOST_LAYOUT_TYPE_THREE_H;
         }
 
         public int GetHostNum()
         {
-            return 3;
+            return CommonType.THREE_THUMB_NUM;
         }
     }
 }

@@ -2,6 +2,7 @@ using MouseCrossingUI.CrossingDrag;
 using MouseCrossingUI.CrossingHotZone;
 using MouseCrossingUI.Models;
 using MouseCrossingUI.Utils;
+using CommonType = MouseCrossingUI.CrossingHotZone.CommonType;
 using MouseCrossingUI.Utils.LogMgr;
 using MouseCrossingUI.ViewModels;
 
@@ -317,15 +318,15 @@ namespace MouseCrossingUI.CrossingDrag
 
             if (!hostThree.isDragging)
             {
-                context.SetPosition(hostThree, context.CanvasCenter - new CanvasPoint((thumbWidth + 8) / 2, (thumbHeight + 8) / 2));
+                context.SetPosition(hostThree, context.CanvasCenter - new CanvasPoint((thumbWidth + CommonType.THUMB_INTERVAL) / 2, (thumbHeight + CommonType.THUMB_INTERVAL) / 2));
             }
             if (!hostOne.isDragging)
             {
-                context.SetPosition(hostOne, context.CanvasCenter - new CanvasPoint((thumbWidth + 8) / 2, (thumbHeight + 8) / 2 * (-1)));
+                context.SetPosition(hostOne, context.CanvasCenter - new CanvasPoint((thumbWidth + CommonType.THUMB_INTERVAL) / 2, (thumbHeight + CommonType.THUMB_INTERVAL) / 2 * (-1)));
             }
             if (!hostTwo.isDragging)
             {
-                context.SetPosition(hostTwo, context.CanvasCenter + new CanvasPoint((thumbWidth + 8) / 2, (thumbHeight + 8) / 2));
+                context.SetPosition(hostTwo, context.CanvasCenter + new CanvasPoint((thumbWidth + CommonType.THUMB_INTERVAL) / 2, (thumbHeight + CommonType.THUMB_INTERVAL) / 2));
             }
         }
 
@@ -336,8 +337,8 @@ namespace MouseCrossingUI.CrossingDrag
         {
             if (resize)
             {
-                thumbWidth = context.CanvasWidth * 0.28;
-                thumbHeight = context.CanvasHeight * 0.28;
+                thumbWidth = context.CanvasWidth * CommonType.THREE_THUMB_WEIGHT;
+                thumbHeight = context.CanvasHeight * CommonType.THREE_THUMB_WEIGHT;
                 // 每个host的宽高变化
                 context.Resize(thumbWidth, thumbHeight);
             }
@@ -360,12 +361,12 @@ namespace MouseCrossingUI.CrossingDrag
 
         public int GetLayoutType()
         {
-            return 5;
+            return CommonType.HOST_LAYOUT_TYPE_THREE_L;
         }
 
         public int GetHostNum()
         {
-            return 3;
+            return CommonType.THREE_THUMB_NUM;
         }
     }
 }

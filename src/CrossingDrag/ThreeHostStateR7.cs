@@ -1,6 +1,7 @@
 using MouseCrossingUI.CrossingHotZone;
 using MouseCrossingUI.Models;
 using MouseCrossingUI.Utils;
+using CommonType = MouseCrossingUI.CrossingHotZone.CommonType;
 using MouseCrossingUI.Utils.LogMgr;
 using MouseCrossingUI.ViewModels;
 
@@ -40,16 +41,16 @@ namespace MouseCrossingUI.CrossingDrag
         {
             switch (direction)
             {
-                case 2:
-                    hostThree.Direction = 2;
+                case HostItem.MIDDLE:
+                    hostThree.Direction = HostItem.MIDDLE;
                     context.ChangeState(new TwoHostVerticalState());
                     break;
-                case 1:
-                    hostThree.Direction = 1;
+                case HostItem.LEFT:
+                    hostThree.Direction = HostItem.LEFT;
                     context.ChangeState(new TwoHostHorizontalState());
                     break;
                 // Thumb1 and thumb2 already hold 1 and 2 side by side, so nothing is renumbered.
-                case 3:
+                case HostItem.RIGHT:
                     context.ChangeState(new TwoHostHorizontalState());
                     break;
             }
@@ -84,8 +85,8 @@ namespace MouseCrossingUI.CrossingDrag
                     // Near band: thumb3 takes slot 2 and thumb2 slot 3, ending in a row.
                     // Directions are set before ChangeState so the next layout reads the new
                     // slots.
-                    draggedThreeThumb.Direction = 2;
-                    hostTwo.Direction = 3;
+                    draggedThreeThumb.Direction = HostItem.MIDDLE;
+                    hostTwo.Direction = HostItem.RIGHT;
                     context.ChangeState(new ThreeHostHorizontalState());
                     return;
                 }
@@ -93,17 +94,17 @@ namespace MouseCrossingUI.CrossingDrag
                 {
                     // Middle band: thumb3 and thumb1 swap slots and the L stays; only positions
                     // are redone.
-                    draggedThreeThumb.Direction = 1;
-                    hostOne.Direction = 3;
+                    draggedThreeThumb.Direction = HostItem.LEFT;
+                    hostOne.Direction = HostItem.RIGHT;
                     AdjustLayout(false);
                     return;
                 }
                 else
                 {
                     // Far band: row with thumb3 first, thumb1 second, thumb2 last.
-                    draggedThreeThumb.Direction = 1;
-                    hostOne.Direction = 2;
-                    hostTwo.Direction = 3;
+                    draggedThreeThumb.Direction = HostItem.LEFT;
+                    hostOne.Direction = HostItem.MIDDLE;
+                    hostTwo.Direction = HostItem.RIGHT;
                     context.ChangeState(new ThreeHostHorizontalState());
                     return;
                 }
@@ -123,25 +124,25 @@ namespace MouseCrossingUI.CrossingDrag
                 // to 3, giving the RL layout.
                 if (draggedOneThumb.centerPoint.XPos > context.CanvasCenter.XPos - 4 - thumbWidth / 3)
                 {
-                    draggedOneThumb.Direction = 2;
-                    hostThree.Direction = 1;
-                    hostTwo.Direction = 3;
+                    draggedOneThumb.Direction = HostItem.MIDDLE;
+                    hostThree.Direction = HostItem.LEFT;
+                    hostTwo.Direction = HostItem.RIGHT;
                     context.ChangeState(new ThreeHostStateRL());
                     return;
                 }
                 else if (draggedOneThumb.centerPoint.XPos > context.CanvasCenter.XPos - 4 - thumbWidth * 2 / 3)
                 {
                     // Middle band: thumb1 and thumb3 swap within this L.
-                    draggedOneThumb.Direction = 3;
-                    hostThree.Direction = 1;
+                    draggedOneThumb.Direction = HostItem.RIGHT;
+                    hostThree.Direction = HostItem.LEFT;
                     AdjustLayout(false);
                     return;
                 }
                 else
                 {
                     // Far band: row with thumb1 kept first, thumb3 second, thumb2 last.
-                    hostTwo.Direction = 3;
-                    hostThree.Direction = 2;
+                    hostTwo.Direction = HostItem.RIGHT;
+                    hostThree.Direction = HostItem.MIDDLE;
                     context.ChangeState(new ThreeHostHorizontalState());
                     return;
                 }
@@ -150,8 +151,8 @@ namespace MouseCrossingUI.CrossingDrag
             {
                 // Upper half but more than a thumb width left of centre: same row as the far band
                 // below.
-                hostTwo.Direction = 3;
-                hostThree.Direction = 2;
+                hostTwo.Direction = HostItem.RIGHT;
+                hostThree.Direction = HostItem.MIDDLE;
                 context.ChangeState(new ThreeHostHorizontalState());
                 return;
             }
@@ -161,16 +162,16 @@ namespace MouseCrossingUI.CrossingDrag
                 // band gives RL, middle swaps thumb1 and thumb2, far gives a column.
                 if (draggedOneThumb.centerPoint.YPos > context.CanvasCenter.YPos - 4 - thumbHeight / 3)
                 {
-                    draggedOneThumb.Direction = 2;
-                    hostTwo.Direction = 3;
-                    hostThree.Direction = 1;
+                    draggedOneThumb.Direction = HostItem.MIDDLE;
+                    hostTwo.Direction = HostItem.RIGHT;
+                    hostThree.Direction = HostItem.LEFT;
                     context.ChangeState(new ThreeHostStateRL());
                     return;
                 }
                 else if (draggedOneThumb.centerPoint.YPos > context.CanvasCenter.YPos - 4 - thumbHeight * 2 / 3)
                 {
-                    draggedOneThumb.Direction = 2;
-                    hostTwo.Direction = 1;
+                    draggedOneThumb.Direction = HostItem.MIDDLE;
+                    hostTwo.Direction = HostItem.LEFT;
                     AdjustLayout(false);
                     return;
                 }
@@ -205,8 +206,8 @@ namespace MouseCrossingUI.CrossingDrag
                 // the layout, to ThreeHostStateL with thumb1 and thumb3 swapped.
                 if (draggedTwoThumb.centerPoint.YPos > context.CanvasCenter.YPos + 4 + thumbHeight / 3)
                 {
-                    hostOne.Direction = 3;
-                    hostThree.Direction = 1;
+                    hostOne.Direction = HostItem.RIGHT;
+                    hostThree.Direction = HostItem.LEFT;
                     context.ChangeState(new ThreeHostStateL());
                     return;
                 }
@@ -224,15 +225,15 @@ namespace MouseCrossingUI.CrossingDrag
                 }
                 else if (draggedTwoThumb.centerPoint.YPos > context.CanvasCenter.YPos - 4 - thumbHeight * 2 / 3)
                 {
-                    draggedTwoThumb.Direction = 1;
-                    hostOne.Direction = 2;
+                    draggedTwoThumb.Direction = HostItem.LEFT;
+                    hostOne.Direction = HostItem.MIDDLE;
                     AdjustLayout(false);
                     return;
                 }
                 else
                 {
-                    draggedTwoThumb.Direction = 1;
-                    hostOne.Direction = 2;
+                    draggedTwoThumb.Direction = HostItem.LEFT;
+                    hostOne.Direction = HostItem.MIDDLE;
                     context.ChangeState(new ThreeHostVerticalState());
                     return;
                 }
@@ -245,13 +246,13 @@ namespace MouseCrossingUI.CrossingDrag
             // it. Values other than 1 to 3 are ignored.
             switch (draggedHost.Direction)
             {
-                case 3:
+                case HostItem.RIGHT:
                     DraggingThreeThumb(draggedHost);
                     break;
-                case 1:
+                case HostItem.LEFT:
                     DraggingOneThumb(draggedHost);
                     break;
-                case 2:
+                case HostItem.MIDDLE:
                     DraggingTwoThumb(draggedHost);
                     break;
             }
@@ -266,9 +267,9 @@ namespace MouseCrossingUI.CrossingDrag
         private void RepositionThumb()
         {
             // 根据每个 thumb 的 Direction 值设置其在画布上的坐标
-            hostOne = context.GetHostItemByDirection(1);
-            hostTwo = context.GetHostItemByDirection(2);
-            hostThree = context.GetHostItemByDirection(3);
+            hostOne = context.GetHostItemByDirection(HostItem.LEFT);
+            hostTwo = context.GetHostItemByDirection(HostItem.MIDDLE);
+            hostThree = context.GetHostItemByDirection(HostItem.RIGHT);
 
             // Positions are applied only when each of directions 1, 2 and 3 belongs to a host;
             // otherwise nothing moves.
@@ -285,24 +286,24 @@ namespace MouseCrossingUI.CrossingDrag
                 // With thumbs 280 by 168 the offsets from centre are 144 and 88.
                 context.SetPosition(hostThree,
                     context.CanvasCenter - new CanvasPoint(
-                        (thumbWidth + 8) / 2,
-                        (thumbHeight + 8) / 2 * -1));
+                        (thumbWidth + CommonType.THUMB_INTERVAL) / 2,
+                        (thumbHeight + CommonType.THUMB_INTERVAL) / 2 * -1));
             }
 
             if (!hostOne.isDragging)
             {
                 context.SetPosition(hostOne,
                     context.CanvasCenter - new CanvasPoint(
-                        (thumbWidth + 8) / 2,
-                        (thumbHeight + 8) / 2));
+                        (thumbWidth + CommonType.THUMB_INTERVAL) / 2,
+                        (thumbHeight + CommonType.THUMB_INTERVAL) / 2));
             }
 
             if (!hostTwo.isDragging)
             {
                 context.SetPosition(hostTwo,
                     context.CanvasCenter + new CanvasPoint(
-                        (thumbWidth + 8) / 2,
-                        (thumbHeight + 8) / 2 * -1));
+                        (thumbWidth + CommonType.THUMB_INTERVAL) / 2,
+                        (thumbHeight + CommonType.THUMB_INTERVAL) / 2 * -1));
             }
         }
 
@@ -312,8 +313,8 @@ namespace MouseCrossingUI.CrossingDrag
             if (resize)
             {
                 // Thumbs take 28% of each canvas side; a 1000 by 600 canvas gives 280 by 168.
-                thumbWidth = context.CanvasWidth * 0.28;
-                thumbHeight = context.CanvasHeight * 0.28;
+                thumbWidth = context.CanvasWidth * CommonType.THREE_THUMB_WEIGHT;
+                thumbHeight = context.CanvasHeight * CommonType.THREE_THUMB_WEIGHT;
                 context.Resize(thumbWidth, thumbHeight);
             }
 
@@ -342,12 +343,12 @@ namespace MouseCrossingUI.CrossingDrag
 
         public int GetLayoutType()
         {
-            return 8;
+            return CommonType.HOST_LAYOUT_TYPE_THREE_R7;
         }
 
         public int GetHostNum()
         {
-            return 3;
+            return CommonType.THREE_THUMB_NUM;
         }
     }
 }

@@ -1,6 +1,7 @@
 using MouseCrossingUI.CrossingHotZone;
 using MouseCrossingUI.Models;
 using MouseCrossingUI.Utils;
+using CommonType = MouseCrossingUI.CrossingHotZone.CommonType;
 using MouseCrossingUI.Utils.LogMgr;
 using MouseCrossingUI.ViewModels;
 
@@ -38,15 +39,15 @@ namespace MouseCrossingUI.CrossingDrag
         {
             switch (direction)
             {
-                case 2:
-                    hostThree.Direction = 2;
+                case HostItem.MIDDLE:
+                    hostThree.Direction = HostItem.MIDDLE;
                     context.ChangeState(new TwoHostHorizontalState());
                     break;
-                case 1:
-                    hostThree.Direction = 1;
+                case HostItem.LEFT:
+                    hostThree.Direction = HostItem.LEFT;
                     context.ChangeState(new TwoHostVerticalState());
                     break;
-                case 3:
+                case HostItem.RIGHT:
                     context.ChangeState(new TwoHostHorizontalState());
                     break;
             }
@@ -76,16 +77,16 @@ namespace MouseCrossingUI.CrossingDrag
                 // thumb3 takes slot 2 and thumb2 slot 3, ending in a row.
                 if (draggedThreeThumb.centerPoint.XPos < context.CanvasCenter.XPos + 4 + thumbWidth / 3)
                 {
-                    draggedThreeThumb.Direction = 2;
-                    hostTwo.Direction = 3;
+                    draggedThreeThumb.Direction = HostItem.MIDDLE;
+                    hostTwo.Direction = HostItem.RIGHT;
                     context.ChangeState(new ThreeHostHorizontalState());
                     return;
                 }
                 else if (draggedThreeThumb.centerPoint.XPos < context.CanvasCenter.XPos + 4 + thumbWidth * 2 / 3)
                 {
                     // Middle band: thumb3 and thumb2 swap, keeping this shape.
-                    draggedThreeThumb.Direction = 2;
-                    hostTwo.Direction = 3;
+                    draggedThreeThumb.Direction = HostItem.MIDDLE;
+                    hostTwo.Direction = HostItem.RIGHT;
                     AdjustLayout(false);
                 }
                 else
@@ -114,8 +115,8 @@ namespace MouseCrossingUI.CrossingDrag
                 // with thumb3 as 2 and thumb2 as 3.
                 if (draggedOneThumb.centerPoint.YPos < context.CanvasCenter.YPos - 4 - thumbHeight / 3)
                 {
-                    hostThree.Direction = 2;
-                    hostTwo.Direction = 3;
+                    hostThree.Direction = HostItem.MIDDLE;
+                    hostTwo.Direction = HostItem.RIGHT;
                     context.ChangeState(new ThreeHostState7());
                     return;
                 }
@@ -129,17 +130,17 @@ namespace MouseCrossingUI.CrossingDrag
                 {
                     // Near band: column with thumb3 on top, thumb1 in the middle, thumb2 at the
                     // bottom.
-                    draggedOneThumb.Direction = 2;
-                    hostThree.Direction = 1;
-                    hostTwo.Direction = 3;
+                    draggedOneThumb.Direction = HostItem.MIDDLE;
+                    hostThree.Direction = HostItem.LEFT;
+                    hostTwo.Direction = HostItem.RIGHT;
                     context.ChangeState(new ThreeHostVerticalState());
                     return;
                 }
                 else if (draggedOneThumb.centerPoint.YPos < context.CanvasCenter.YPos + 4 + thumbHeight * 2 / 3)
                 {
                     // Middle band: thumb1 and thumb2 swap within this shape.
-                    draggedOneThumb.Direction = 2;
-                    hostTwo.Direction = 1;
+                    draggedOneThumb.Direction = HostItem.MIDDLE;
+                    hostTwo.Direction = HostItem.LEFT;
                     AdjustLayout(false);
                     return;
                 }
@@ -147,8 +148,8 @@ namespace MouseCrossingUI.CrossingDrag
                 {
                     // Far band: column with thumb3 on top, thumb2 in the middle, thumb1 at the
                     // bottom.
-                    draggedOneThumb.Direction = 3;
-                    hostThree.Direction = 1;
+                    draggedOneThumb.Direction = HostItem.RIGHT;
+                    hostThree.Direction = HostItem.LEFT;
                     context.ChangeState(new ThreeHostVerticalState());
                     return;
                 }
@@ -170,25 +171,25 @@ namespace MouseCrossingUI.CrossingDrag
                 // thumb1 3 and thumb3 2, giving R7.
                 if (draggedTwoThumb.centerPoint.XPos < context.CanvasCenter.XPos + 4 + thumbWidth / 3)
                 {
-                    draggedTwoThumb.Direction = 1;
-                    hostOne.Direction = 3;
-                    hostThree.Direction = 2;
+                    draggedTwoThumb.Direction = HostItem.LEFT;
+                    hostOne.Direction = HostItem.RIGHT;
+                    hostThree.Direction = HostItem.MIDDLE;
                     context.ChangeState(new ThreeHostStateR7());
                     return;
                 }
                 else if (draggedTwoThumb.centerPoint.XPos < context.CanvasCenter.XPos + 4 + thumbWidth * 2 / 3)
                 {
                     // Middle band: thumb2 and thumb3 swap.
-                    draggedTwoThumb.Direction = 3;
-                    hostThree.Direction = 2;
+                    draggedTwoThumb.Direction = HostItem.RIGHT;
+                    hostThree.Direction = HostItem.MIDDLE;
                     AdjustLayout(false);
                     return;
                 }
                 else
                 {
                     // Far band: row with thumb1 first, thumb3 second, thumb2 last.
-                    draggedTwoThumb.Direction = 3;
-                    hostThree.Direction = 2;
+                    draggedTwoThumb.Direction = HostItem.RIGHT;
+                    hostThree.Direction = HostItem.MIDDLE;
                     context.ChangeState(new ThreeHostHorizontalState());
                     return;
                 }
@@ -196,8 +197,8 @@ namespace MouseCrossingUI.CrossingDrag
             else if (draggedTwoThumb.centerPoint.XPos > context.CanvasCenter.XPos + 4 + thumbWidth)
             {
                 // Not above centre but more than a thumb width right: same row.
-                draggedTwoThumb.Direction = 3;
-                hostThree.Direction = 2;
+                draggedTwoThumb.Direction = HostItem.RIGHT;
+                hostThree.Direction = HostItem.MIDDLE;
                 context.ChangeState(new ThreeHostHorizontalState());
                 return;
             }
@@ -207,24 +208,24 @@ namespace MouseCrossingUI.CrossingDrag
                 // thumb2 with thumb1, far gives a column of thumb3, thumb1, thumb2 from the top.
                 if (draggedTwoThumb.centerPoint.YPos < context.CanvasCenter.YPos + 4 + thumbHeight / 3)
                 {
-                    draggedTwoThumb.Direction = 1;
-                    hostOne.Direction = 3;
-                    hostThree.Direction = 2;
+                    draggedTwoThumb.Direction = HostItem.LEFT;
+                    hostOne.Direction = HostItem.RIGHT;
+                    hostThree.Direction = HostItem.MIDDLE;
                     context.ChangeState(new ThreeHostStateR7());
                     return;
                 }
                 else if (draggedTwoThumb.centerPoint.YPos < context.CanvasCenter.YPos + 4 + thumbHeight * 2 / 3)
                 {
-                    draggedTwoThumb.Direction = 1;
-                    hostOne.Direction = 2;
+                    draggedTwoThumb.Direction = HostItem.LEFT;
+                    hostOne.Direction = HostItem.MIDDLE;
                     AdjustLayout(false);
                     return;
                 }
                 else
                 {
-                    draggedTwoThumb.Direction = 3;
-                    hostThree.Direction = 1;
-                    hostOne.Direction = 2;
+                    draggedTwoThumb.Direction = HostItem.RIGHT;
+                    hostThree.Direction = HostItem.LEFT;
+                    hostOne.Direction = HostItem.MIDDLE;
                     context.ChangeState(new ThreeHostVerticalState());
                     return;
                 }
@@ -233,9 +234,9 @@ namespace MouseCrossingUI.CrossingDrag
             {
                 // More than a thumb height below centre: same column. Other drops near the slot
                 // change nothing.
-                draggedTwoThumb.Direction = 3;
-                hostThree.Direction = 1;
-                hostOne.Direction = 2;
+                draggedTwoThumb.Direction = HostItem.RIGHT;
+                hostThree.Direction = HostItem.LEFT;
+                hostOne.Direction = HostItem.MIDDLE;
                 context.ChangeState(new ThreeHostVerticalState());
                 return;
             }
@@ -245,13 +246,13 @@ namespace MouseCrossingUI.CrossingDrag
         {
             switch (draggedHost.Direction)
             {
-                case 3:
+                case HostItem.RIGHT:
                     DraggingThreeThumb(draggedHost);
                     break;
-                case 1:
+                case HostItem.LEFT:
                     DraggingOneThumb(draggedHost);
                     break;
-                case 2:
+                case HostItem.MIDDLE:
                     DraggingTwoThumb(draggedHost);
                     break;
             }
@@ -265,9 +266,9 @@ namespace MouseCrossingUI.CrossingDrag
         private void RepositionThumb()
         {
             // 根据每个 thumb 的 Direction 值设置其在画布上的坐标
-            hostOne = context.GetHostItemByDirection(1);
-            hostTwo = context.GetHostItemByDirection(2);
-            hostThree = context.GetHostItemByDirection(3);
+            hostOne = context.GetHostItemByDirection(HostItem.LEFT);
+            hostTwo = context.GetHostItemByDirection(HostItem.MIDDLE);
+            hostThree = context.GetHostItemByDirection(HostItem.RIGHT);
 
             // Positions are applied only when directions 1, 2 and 3 each belong to a host.
             if (hostOne == null || hostTwo == null || hostThree == null)
@@ -281,24 +282,24 @@ namespace MouseCrossingUI.CrossingDrag
                 // by 168 the offsets are 144 and 88.
                 context.SetPosition(hostThree,
                     context.CanvasCenter + new CanvasPoint(
-                        (thumbWidth + 8) / 2,
-                        (thumbHeight + 8) / 2 * -1));
+                        (thumbWidth + CommonType.THUMB_INTERVAL) / 2,
+                        (thumbHeight + CommonType.THUMB_INTERVAL) / 2 * -1));
             }
 
             if (!hostTwo.isDragging)
             {
                 context.SetPosition(hostTwo,
                     context.CanvasCenter + new CanvasPoint(
-                        (thumbWidth + 8) / 2,
-                        (thumbHeight + 8) / 2));
+                        (thumbWidth + CommonType.THUMB_INTERVAL) / 2,
+                        (thumbHeight + CommonType.THUMB_INTERVAL) / 2));
             }
 
             if (!hostOne.isDragging)
             {
                 context.SetPosition(hostOne,
                     context.CanvasCenter - new CanvasPoint(
-                        (thumbWidth + 8) / 2,
-                        (thumbHeight + 8) / 2 * -1));
+                        (thumbWidth + CommonType.THUMB_INTERVAL) / 2,
+                        (thumbHeight + CommonType.THUMB_INTERVAL) / 2 * -1));
             }
         }
 
@@ -308,8 +309,8 @@ namespace MouseCrossingUI.CrossingDrag
             if (resize)
             {
                 // Thumbs take 28% of each canvas side.
-                thumbWidth = context.CanvasWidth * 0.28;
-                thumbHeight = context.CanvasHeight * 0.28;
+                thumbWidth = context.CanvasWidth * CommonType.THREE_THUMB_WEIGHT;
+                thumbHeight = context.CanvasHeight * CommonType.THREE_THUMB_WEIGHT;
                 context.Resize(thumbWidth, thumbHeight);
             }
 
@@ -338,12 +339,12 @@ namespace MouseCrossingUI.CrossingDrag
 
         public int GetLayoutType()
         {
-            return 6;
+            return CommonType.HOST_LAYOUT_TYPE_THREE_RL;
         }
 
         public int GetHostNum()
         {
-            return 3;
+            return CommonType.THREE_THUMB_NUM;
         }
     }
 }

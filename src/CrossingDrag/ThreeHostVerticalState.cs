@@ -1,6 +1,7 @@
 using MouseCrossingUI.CrossingHotZone;
 using MouseCrossingUI.Models;
 using MouseCrossingUI.Utils;
+using CommonType = MouseCrossingUI.CrossingHotZone.CommonType;
 using MouseCrossingUI.Utils.LogMgr;
 using MouseCrossingUI.ViewModels;
 
@@ -36,16 +37,16 @@ namespace MouseCrossingUI.CrossingDrag
         {
             switch (direction)
             {
-                case 1:
-                    hostTwo.Direction = 1;
-                    hostThree.Direction = 2;
+                case CommonType.HOST_DIRECTION_ONE:
+                    hostTwo.Direction = CommonType.HOST_DIRECTION_ONE;
+                    hostThree.Direction = CommonType.HOST_DIRECTION_TWO;
                     context.ChangeState(new TwoHostVerticalState());
                     break;
-                case 2:
-                    hostThree.Direction = 2;
+                case CommonType.HOST_DIRECTION_TWO:
+                    hostThree.Direction = CommonType.HOST_DIRECTION_TWO;
                     context.ChangeState(new TwoHostVerticalState());
                     break;
-                case 3:
+                case CommonType.HOST_DIRECTION_THREE:
                     context.ChangeState(new TwoHostVerticalState());
                     break;
             }
@@ -71,15 +72,15 @@ namespace MouseCrossingUI.CrossingDrag
             if (draggedOneThumb.centerPoint.XPos > context.CanvasCenter.XPos + thumbWidth / 6)
             {
                 // Right of the strip: thumb1 and thumb2 swap and the layout becomes R7.
-                draggedOneThumb.Direction = 2;
-                hostTwo.Direction = 1;
-                hostThree.Direction = 3;
+                draggedOneThumb.Direction = CommonType.HOST_DIRECTION_TWO;
+                hostTwo.Direction = CommonType.HOST_DIRECTION_ONE;
+                hostThree.Direction = CommonType.HOST_DIRECTION_THREE;
                 context.ChangeState(new ThreeHostStateR7());
                 return;
             }
             // 中间部分
-            draggedOneThumb.Direction = 2;
-            hostTwo.Direction = 1;
+            draggedOneThumb.Direction = CommonType.HOST_DIRECTION_TWO;
+            hostTwo.Direction = CommonType.HOST_DIRECTION_ONE;
             // Inside the strip thumb1 and thumb2 swap and stay a column. Both directions are set
             // first so the reposition reads the new slots.
             AdjustLayout(false);
@@ -90,40 +91,40 @@ namespace MouseCrossingUI.CrossingDrag
         {
             // 最上面
             if (draggedTwoThumb.centerPoint.XPos < context.CanvasCenter.XPos - thumbWidth / 2 && draggedTwoThumb.centerPoint.YPos <= context.CanvasCenter.YPos ||
-                draggedTwoThumb.centerPoint.XPos < context.CanvasCenter.XPos - thumbWidth / 6 && draggedTwoThumb.centerPoint.YPos <= context.CanvasCenter.YPos - thumbHeight / 2 - 8)
+                draggedTwoThumb.centerPoint.XPos < context.CanvasCenter.XPos - thumbWidth / 6 && draggedTwoThumb.centerPoint.YPos <= context.CanvasCenter.YPos - thumbHeight / 2 - CommonType.THUMB_INTERVAL)
             {
                 // A corner matches when the thumb is past thumbWidth / 2 sideways in that half, or
                 // past thumbWidth / 6 and more than thumbHeight / 2 + 8 vertically. Top corners
                 // are tested first, so a centre exactly level with CanvasCenter counts as upper.
                 // Top-left: thumb2 and thumb1 swap into ThreeHostState7.
-                draggedTwoThumb.Direction = 1;
-                hostOne.Direction = 2;
+                draggedTwoThumb.Direction = CommonType.HOST_DIRECTION_ONE;
+                hostOne.Direction = CommonType.HOST_DIRECTION_TWO;
                 context.ChangeState(new ThreeHostState7());
                 return;
             }
             else if (draggedTwoThumb.centerPoint.XPos > context.CanvasCenter.XPos + thumbWidth / 2 && draggedTwoThumb.centerPoint.YPos <= context.CanvasCenter.YPos ||
-    draggedTwoThumb.centerPoint.XPos > context.CanvasCenter.XPos + thumbWidth / 6 && draggedTwoThumb.centerPoint.YPos <= context.CanvasCenter.YPos - thumbHeight / 2 - 8)
+    draggedTwoThumb.centerPoint.XPos > context.CanvasCenter.XPos + thumbWidth / 6 && draggedTwoThumb.centerPoint.YPos <= context.CanvasCenter.YPos - thumbHeight / 2 - CommonType.THUMB_INTERVAL)
             {
                 // Top-right: R7 with directions untouched.
                 context.ChangeState(new ThreeHostStateR7());
                 return;
             }
             else if (draggedTwoThumb.centerPoint.XPos < context.CanvasCenter.XPos - thumbWidth / 2 && draggedTwoThumb.centerPoint.YPos >= context.CanvasCenter.YPos ||
-    draggedTwoThumb.centerPoint.XPos < context.CanvasCenter.XPos - thumbWidth / 6 && draggedTwoThumb.centerPoint.YPos >= context.CanvasCenter.YPos + thumbHeight / 2 + 8)
+    draggedTwoThumb.centerPoint.XPos < context.CanvasCenter.XPos - thumbWidth / 6 && draggedTwoThumb.centerPoint.YPos >= context.CanvasCenter.YPos + thumbHeight / 2 + CommonType.THUMB_INTERVAL)
             {
                 // Bottom-left: thumb2 becomes 1, thumb1 3 and thumb3 2, giving RL.
-                draggedTwoThumb.Direction = 1;
-                hostOne.Direction = 3;
-                hostThree.Direction = 2;
+                draggedTwoThumb.Direction = CommonType.HOST_DIRECTION_ONE;
+                hostOne.Direction = CommonType.HOST_DIRECTION_THREE;
+                hostThree.Direction = CommonType.HOST_DIRECTION_TWO;
                 context.ChangeState(new ThreeHostStateRL());
                 return;
             }
             else if (draggedTwoThumb.centerPoint.XPos > context.CanvasCenter.XPos + thumbWidth / 2 && draggedTwoThumb.centerPoint.YPos >= context.CanvasCenter.YPos ||
-    draggedTwoThumb.centerPoint.XPos > context.CanvasCenter.XPos + thumbWidth / 6 && draggedTwoThumb.centerPoint.YPos > context.CanvasCenter.YPos + thumbHeight / 2 + 8)
+    draggedTwoThumb.centerPoint.XPos > context.CanvasCenter.XPos + thumbWidth / 6 && draggedTwoThumb.centerPoint.YPos > context.CanvasCenter.YPos + thumbHeight / 2 + CommonType.THUMB_INTERVAL)
             {
                 // Bottom-right: thumb1 and thumb3 swap into ThreeHostStateL.
-                hostOne.Direction = 3;
-                hostThree.Direction = 1;
+                hostOne.Direction = CommonType.HOST_DIRECTION_THREE;
+                hostThree.Direction = CommonType.HOST_DIRECTION_ONE;
                 context.ChangeState(new ThreeHostStateL());
                 return;
             }
@@ -132,15 +133,15 @@ namespace MouseCrossingUI.CrossingDrag
                 // Centre strip: far enough above swaps with thumb1, far enough below swaps with
                 // thumb3, otherwise only positions are redone. Drops between the strip and the
                 // corners change nothing.
-                if (draggedTwoThumb.centerPoint.YPos <= context.CanvasCenter.YPos - thumbHeight / 2 - 8)
+                if (draggedTwoThumb.centerPoint.YPos <= context.CanvasCenter.YPos - thumbHeight / 2 - CommonType.THUMB_INTERVAL)
                 {
-                    draggedTwoThumb.Direction = 1;
-                    hostOne.Direction = 2;
+                    draggedTwoThumb.Direction = CommonType.HOST_DIRECTION_ONE;
+                    hostOne.Direction = CommonType.HOST_DIRECTION_TWO;
                 }
-                else if(draggedTwoThumb.centerPoint.YPos >= context.CanvasCenter.YPos + thumbHeight / 2 + 8)
+                else if(draggedTwoThumb.centerPoint.YPos >= context.CanvasCenter.YPos + thumbHeight / 2 + CommonType.THUMB_INTERVAL)
                 {
-                    draggedTwoThumb.Direction = 3;
-                    hostThree.Direction = 2;
+                    draggedTwoThumb.Direction = CommonType.HOST_DIRECTION_THREE;
+                    hostThree.Direction = CommonType.HOST_DIRECTION_TWO;
                 }
                 AdjustLayout(false);
                 return;
@@ -159,9 +160,9 @@ namespace MouseCrossingUI.CrossingDrag
             if (draggedThreeThumb.centerPoint.XPos < context.CanvasCenter.XPos - thumbWidth / 6)
             {
                 // Left of the ±thumbWidth / 6 strip: thumb3 becomes 1 and thumb1 3, giving RL.
-                draggedThreeThumb.Direction = 1;
-                hostOne.Direction = 3;
-                hostTwo.Direction = 2;
+                draggedThreeThumb.Direction = CommonType.HOST_DIRECTION_ONE;
+                hostOne.Direction = CommonType.HOST_DIRECTION_THREE;
+                hostTwo.Direction = CommonType.HOST_DIRECTION_TWO;
                 context.ChangeState(new ThreeHostStateRL());
                 return;
             }
@@ -170,16 +171,16 @@ namespace MouseCrossingUI.CrossingDrag
             {
                 // Right of the strip: thumb3 becomes 2, thumb1 3 and thumb2 1, giving
                 // ThreeHostStateL.
-                draggedThreeThumb.Direction = 2;
-                hostOne.Direction = 3;
-                hostTwo.Direction = 1;
+                draggedThreeThumb.Direction = CommonType.HOST_DIRECTION_TWO;
+                hostOne.Direction = CommonType.HOST_DIRECTION_THREE;
+                hostTwo.Direction = CommonType.HOST_DIRECTION_ONE;
                 context.ChangeState(new ThreeHostStateL());
                 return;
             }
             // 中间
-            draggedThreeThumb.Direction = 2;
+            draggedThreeThumb.Direction = CommonType.HOST_DIRECTION_TWO;
             // Inside the strip thumb3 and thumb2 swap and stay a column.
-            hostTwo.Direction = 3;
+            hostTwo.Direction = CommonType.HOST_DIRECTION_THREE;
             AdjustLayout(false);
         }
 
@@ -187,13 +188,13 @@ namespace MouseCrossingUI.CrossingDrag
         {
             switch (draggedHost.Direction)
             {
-                case 1:
+                case CommonType.HOST_DIRECTION_ONE:
                     DraggingOneThumb(draggedHost);
                     break;
-                case 2:
+                case CommonType.HOST_DIRECTION_TWO:
                     DraggingTwoThumb(draggedHost);
                     break;
-                case 3:
+                case CommonType.HOST_DIRECTION_THREE:
                     DraggingThreeThumb(draggedHost);
                     break;
             }
@@ -206,9 +207,9 @@ namespace MouseCrossingUI.CrossingDrag
 
         private void RepositionThumb()
         {
-            hostOne = context.GetHostItemByDirection(1);
-            hostTwo = context.GetHostItemByDirection(2);
-            hostThree = context.GetHostItemByDirection(3);
+            hostOne = context.GetHostItemByDirection(CommonType.HOST_DIRECTION_ONE);
+            hostTwo = context.GetHostItemByDirection(CommonType.HOST_DIRECTION_TWO);
+            hostThree = context.GetHostItemByDirection(CommonType.HOST_DIRECTION_THREE);
 
             // Nothing moves unless directions 1, 2 and 3 each belong to a host.
             if (hostOne == null || hostTwo == null || hostThree == null)
@@ -219,7 +220,7 @@ namespace MouseCrossingUI.CrossingDrag
 
             // Rows are thumbHeight + 8 apart; with thumbHeight 168, thumb1 sits 176 above centre
             // and thumb3 176 below.
-            CanvasPoint verticalSpace = new CanvasPoint(0, thumbHeight + 8);
+            CanvasPoint verticalSpace = new CanvasPoint(0, thumbHeight + CommonType.THUMB_INTERVAL);
 
             if (!hostOne.isDragging)
             {
@@ -240,8 +241,8 @@ namespace MouseCrossingUI.CrossingDrag
             if (resize)
             {
                 // Thumbs take 28% of each canvas side.
-                thumbWidth = context.CanvasWidth * 0.28;
-                thumbHeight = context.CanvasHeight * 0.28;
+                thumbWidth = context.CanvasWidth * CommonType.THREE_THUMB_WEIGHT;
+                thumbHeight = context.CanvasHeight * CommonType.THREE_THUMB_WEIGHT;
                 context.Resize(thumbWidth, thumbHeight);
             }
 
@@ -269,12 +270,12 @@ namespace MouseCrossingUI.CrossingDrag
 
         public int GetLayoutType()
         {
-            return 4;
+            return CommonType.HOST_LAYOUT_TYPE_THREE_V;
         }
 
         public int GetHostNum()
         {
-            return 3;
+            return CommonType.THREE_THUMB_NUM;
         }
     }
 }

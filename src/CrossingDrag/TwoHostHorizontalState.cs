@@ -1,6 +1,7 @@
 using MouseCrossingUI.CrossingHotZone;
 using MouseCrossingUI.Models;
 using MouseCrossingUI.Utils;
+using CommonType = MouseCrossingUI.CrossingHotZone.CommonType;
 using MouseCrossingUI.ViewModels;
 using System.IO.Packaging;
 
@@ -31,9 +32,9 @@ namespace MouseCrossingUI.CrossingDrag
         /// </summary>
         public void DelHostItem(int direction)
         {
-            if (direction == 1)
+            if (direction == CommonType.HOST_DIRECTION_ONE)
             {
-                hostTwo.Direction = 1;
+                hostTwo.Direction = CommonType.HOST_DIRECTION_ONE;
             }
             context.ChangeState(new OneHostState());
         }
@@ -61,15 +62,15 @@ namespace MouseCrossingUI.CrossingDrag
                 if (draggedHost.centerPoint.YPos > context.CanvasCenter.YPos + thumbHeight / 3 / 2)
                 {
                     // Below the band: column with thumb2 on top.
-                    draggedHost.Direction = 2;
-                    hostTwo.Direction = 1;
+                    draggedHost.Direction = CommonType.HOST_DIRECTION_TWO;
+                    hostTwo.Direction = CommonType.HOST_DIRECTION_ONE;
                     context.ChangeState(new TwoHostVerticalState());
                 }
                 else
                 {
                     // Within the band: the two swap and stay a row.
-                    draggedHost.Direction = 2;
-                    hostTwo.Direction = 1;
+                    draggedHost.Direction = CommonType.HOST_DIRECTION_TWO;
+                    hostTwo.Direction = CommonType.HOST_DIRECTION_ONE;
                     AdjustLayout(false);
                 }
             }
@@ -88,8 +89,8 @@ namespace MouseCrossingUI.CrossingDrag
             {
                 // Above the band: column with thumb2 on top. Below it: column with directions
                 // untouched. Within it: swap, staying a row.
-                draggedHost.Direction = 1;
-                hostOne.Direction = 2;
+                draggedHost.Direction = CommonType.HOST_DIRECTION_ONE;
+                hostOne.Direction = CommonType.HOST_DIRECTION_TWO;
                 context.ChangeState(new TwoHostVerticalState());
             }
             // 向下移动
@@ -101,8 +102,8 @@ namespace MouseCrossingUI.CrossingDrag
                 }
                 else
                 {
-                    draggedHost.Direction = 1;
-                    hostOne.Direction = 2;
+                    draggedHost.Direction = CommonType.HOST_DIRECTION_ONE;
+                    hostOne.Direction = CommonType.HOST_DIRECTION_TWO;
                     AdjustLayout(false);
                 }
             }
@@ -117,10 +118,10 @@ namespace MouseCrossingUI.CrossingDrag
              */
             switch (draggedHost.Direction)
             {
-                case 1:
+                case CommonType.HOST_DIRECTION_ONE:
                     DraggingOneThumb(draggedHost);
                     break;
-                case 2:
+                case CommonType.HOST_DIRECTION_TWO:
                     DraggingHostTwo(draggedHost);
                     break;
             }
@@ -133,8 +134,8 @@ namespace MouseCrossingUI.CrossingDrag
 
         private void RepositionHost()
         {
-            hostOne = context.GetHostItemByDirection(1);
-            hostTwo = context.GetHostItemByDirection(2);
+            hostOne = context.GetHostItemByDirection(CommonType.HOST_DIRECTION_ONE);
+            hostTwo = context.GetHostItemByDirection(CommonType.HOST_DIRECTION_TWO);
 
             if (hostOne == null || hostTwo == null)
             {
@@ -142,7 +143,7 @@ namespace MouseCrossingUI.CrossingDrag
             }
 
             // With thumbWidth 330 (1000-wide canvas), each thumb sits 169 from centre.
-            CanvasPoint east = new CanvasPoint((thumbWidth + 8) / 2, 0);
+            CanvasPoint east = new CanvasPoint((thumbWidth + CommonType.THUMB_INTERVAL) / 2, 0);
 
             if (!hostOne.isDragging)
             {
@@ -159,8 +160,8 @@ namespace MouseCrossingUI.CrossingDrag
             // 根据画布大小调整 thumb 的大小
             if (resize)
             {
-                thumbWidth = context.CanvasWidth * 0.33;
-                thumbHeight = context.CanvasHeight * 0.33;
+                thumbWidth = context.CanvasWidth * CommonType.TWO_THUMB_WEIGHT;
+                thumbHeight = context.CanvasHeight * CommonType.TWO_THUMB_WEIGHT;
                 context.Resize(thumbWidth, thumbHeight);
             }
 
@@ -183,12 +184,12 @@ namespace MouseCrossingUI.CrossingDrag
 
         public int GetLayoutType()
         {
-            return 1;
+            return CommonType.HOST_LAYOUT_TYPE_TWO_H;
         }
 
         public int GetHostNum()
         {
-            return 2;
+            return CommonType.TWO_THUMB_NUM;
         }
     }
 }

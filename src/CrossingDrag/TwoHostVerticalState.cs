@@ -1,6 +1,7 @@
 using MouseCrossingUI.CrossingHotZone;
 using MouseCrossingUI.Models;
 using MouseCrossingUI.Utils;
+using CommonType = MouseCrossingUI.CrossingHotZone.CommonType;
 using MouseCrossingUI.ViewModels;
 
 namespace MouseCrossingUI.CrossingDrag
@@ -28,9 +29,9 @@ namespace MouseCrossingUI.CrossingDrag
         /// </summary>
         public void DelHostItem(int direction)
         {
-            if (direction == 1)
+            if (direction == CommonType.HOST_DIRECTION_ONE)
             {
-                hostTwo.Direction = 1;
+                hostTwo.Direction = CommonType.HOST_DIRECTION_ONE;
             }
             context.ChangeState(new OneHostState());
         }
@@ -50,15 +51,15 @@ namespace MouseCrossingUI.CrossingDrag
             // 移至右侧：横向排列，thumb2 在左
             else if (draggedHost.centerPoint.XPos > context.CanvasCenter.XPos + thumbWidth / 6)
             {
-                draggedHost.Direction = 2;
-                hostTwo.Direction = 1;
+                draggedHost.Direction = CommonType.HOST_DIRECTION_TWO;
+                hostTwo.Direction = CommonType.HOST_DIRECTION_ONE;
                 context.ChangeState(new TwoHostHorizontalState());
             }
             // 中间：交换上下位置
             else
             {
-                draggedHost.Direction = 2;
-                hostTwo.Direction = 1;
+                draggedHost.Direction = CommonType.HOST_DIRECTION_TWO;
+                hostTwo.Direction = CommonType.HOST_DIRECTION_ONE;
                 AdjustLayout(false);
             }
         }
@@ -73,8 +74,8 @@ namespace MouseCrossingUI.CrossingDrag
             // 移至左侧：横向排列，thumb2 在左
             if (draggedHost.centerPoint.XPos < context.CanvasCenter.XPos - thumbWidth / 6)
             {
-                draggedHost.Direction = 1;
-                hostOne.Direction = 2;
+                draggedHost.Direction = CommonType.HOST_DIRECTION_ONE;
+                hostOne.Direction = CommonType.HOST_DIRECTION_TWO;
                 context.ChangeState(new TwoHostHorizontalState());
             }
             // 移至右侧：横向排列，thumb1 在左
@@ -85,8 +86,8 @@ namespace MouseCrossingUI.CrossingDrag
             // 中间：交换上下位置
             else
             {
-                draggedHost.Direction = 1;
-                hostOne.Direction = 2;
+                draggedHost.Direction = CommonType.HOST_DIRECTION_ONE;
+                hostOne.Direction = CommonType.HOST_DIRECTION_TWO;
                 AdjustLayout(false);
             }
         }
@@ -95,10 +96,10 @@ namespace MouseCrossingUI.CrossingDrag
         {
             switch (draggedHost.Direction)
             {
-                case 1:
+                case CommonType.HOST_DIRECTION_ONE:
                     DraggingOneThumb(draggedHost);
                     break;
-                case 2:
+                case CommonType.HOST_DIRECTION_TWO:
                     DraggingHostTwo(draggedHost);
                     break;
             }
@@ -111,15 +112,15 @@ namespace MouseCrossingUI.CrossingDrag
 
         private void RepositionHost()
         {
-            hostOne = context.GetHostItemByDirection(1);
-            hostTwo = context.GetHostItemByDirection(2);
+            hostOne = context.GetHostItemByDirection(CommonType.HOST_DIRECTION_ONE);
+            hostTwo = context.GetHostItemByDirection(CommonType.HOST_DIRECTION_TWO);
 
             if (hostOne == null || hostTwo == null)
             {
                 return;
             }
 
-            CanvasPoint south = new CanvasPoint(0, (thumbHeight + 8) / 2);
+            CanvasPoint south = new CanvasPoint(0, (thumbHeight + CommonType.THUMB_INTERVAL) / 2);
 
             if (!hostOne.isDragging)
             {
@@ -136,8 +137,8 @@ namespace MouseCrossingUI.CrossingDrag
             // 根据画布大小调整 thumb 的大小
             if (resize)
             {
-                thumbWidth = context.CanvasWidth * 0.33;
-                thumbHeight = context.CanvasHeight * 0.33;
+                thumbWidth = context.CanvasWidth * CommonType.TWO_THUMB_WEIGHT;
+                thumbHeight = context.CanvasHeight * CommonType.TWO_THUMB_WEIGHT;
                 context.Resize(thumbWidth, thumbHeight);
             }
 
@@ -160,12 +161,12 @@ namespace MouseCrossingUI.CrossingDrag
 
         public int GetLayoutType()
         {
-            return 2;
+            return CommonType.HOST_LAYOUT_TYPE_TWO_V;
         }
 
         public int GetHostNum()
         {
-            return 2;
+            return CommonType.TWO_THUMB_NUM;
         }
     }
 }
