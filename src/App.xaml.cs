@@ -57,7 +57,7 @@ namespace MouseCrossingUI
             LogMgr.LoggerManager.WriteInfo("<<<==================================Start==");
             try
             {
-                int initRetry = 3;
+                int initRetry = ConstantParam.INIT_SERVICE_RETRY_TIME;
                 do
                 {
                     if (SafeInit())
@@ -180,14 +180,14 @@ namespace MouseCrossingUI
         bool SafeInit()
         {
             int retry = 0;
-            while (retry++ < 5)
+            while (retry++ < ConstantParam.CHECK_SERVICE_RPC_INIT)
             {
                 if (LoadDll.RpcClientInitialize() == 0)
                 {
                     return true;
                 }
                 LogMgr.LoggerManager.WriteError("Retry to open rpc port");
-                Thread.Sleep(1000);
+                Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
             return false;
         }
@@ -195,14 +195,14 @@ namespace MouseCrossingUI
         bool CheckServiceReady()
         {
             int retry = 0;
-            while (retry++ < 5)
+            while (retry++ < ConstantParam.CHECK_SERVICE_ON_INIT)
             {
                 if(LoadDll.RpcGetServiceStatus() == 2)
                 {
                     return true;
                 }
                 LogMgr.LoggerManager.WriteError("Waiting for service ready");
-                Thread.Sleep(1000);
+                Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
             return false;
         }
@@ -314,7 +314,7 @@ namespace MouseCrossingUI
                 }
 
                 ++retry;
-            } while (retry < 10);
+            } while (retry < ConstantParam.KILL_UI_PROCESS_RETRY_TIME);
 
             if (Process.GetProcessesByName("MouseCrossingUI").Length > 1)
             {
@@ -358,7 +358,7 @@ namespace MouseCrossingUI
                                 LogMgr.LoggerManager.WriteInfo("SERVICE RESTART");
                                 if (LoadDll.RpcClientInitialize() == 0)
                                 {
-                                    delayCloseRpc = 10;//service is restart,Insert 10 seconds delay to server
+                                    delayCloseRpc = ConstantParam.DELAY_CLOSE_RPC;//service is restart,Insert 10 seconds delay to server
                                     LogMgr.LoggerManager.WriteInfo("SERVICE RESTART SUCCESS");
                                     LoadDll.RegisterAllEvents();
                                     rpcHasOpened = true;
@@ -375,13 +375,13 @@ namespace MouseCrossingUI
                         watchDog = 0;
                         delayCloseRpc = 0;
                     }
-                    if (++watchDog == 2)
+                    if (++watchDog == ConstantParam.CHECK_SERVICE_WATCHDOG_TIME)
                     {
                         LogMgr.LoggerManager.WriteError("Service is not Ready, This Application Will Exit");
                         ShowNoServiceDialog();
                         watchDog = 0;
                     }
-                    Thread.Sleep(1000);
+                    Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
                 }
             });
         }

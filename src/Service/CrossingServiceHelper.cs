@@ -32,7 +32,7 @@ namespace MouseCrossingUI.Service
                     break;
                 }
 
-                System.Threading.Thread.Sleep(1000);
+                System.Threading.Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
         }
 
@@ -46,7 +46,7 @@ namespace MouseCrossingUI.Service
                     break;
                 }
 
-                System.Threading.Thread.Sleep(1000);
+                System.Threading.Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
         }
 
@@ -60,7 +60,7 @@ namespace MouseCrossingUI.Service
                     break;
                 }
 
-                System.Threading.Thread.Sleep(1000);
+                System.Threading.Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
         }
 
@@ -74,7 +74,7 @@ namespace MouseCrossingUI.Service
                     break;
                 }
 
-                System.Threading.Thread.Sleep(1000);
+                System.Threading.Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
         }
 
@@ -88,7 +88,7 @@ namespace MouseCrossingUI.Service
                     break;
                 }
 
-                System.Threading.Thread.Sleep(1000);
+                System.Threading.Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
         }
 
@@ -101,7 +101,7 @@ namespace MouseCrossingUI.Service
                     return action();
                 }
 
-                System.Threading.Thread.Sleep(1000);
+                System.Threading.Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
 
             // 0 here is also a value the action itself may return.
@@ -117,7 +117,7 @@ namespace MouseCrossingUI.Service
                     return action();
                 }
 
-                System.Threading.Thread.Sleep(1000);
+                System.Threading.Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
 
             return false;
@@ -132,7 +132,7 @@ namespace MouseCrossingUI.Service
                     return fun();
                 }
 
-                System.Threading.Thread.Sleep(1000);
+                System.Threading.Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
 
             return null;
@@ -147,7 +147,7 @@ namespace MouseCrossingUI.Service
                     return fun(deviceId);
                 }
 
-                System.Threading.Thread.Sleep(1000);
+                System.Threading.Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
 
             return false;
@@ -166,7 +166,7 @@ namespace MouseCrossingUI.Service
                     return fun(deviceId, index);
                 }
 
-                System.Threading.Thread.Sleep(1000);
+                System.Threading.Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
 
             return false;
@@ -181,7 +181,7 @@ namespace MouseCrossingUI.Service
                     return fun(deviceId, tag);
                 }
 
-                System.Threading.Thread.Sleep(1000);
+                System.Threading.Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
 
             return false;
@@ -197,7 +197,7 @@ namespace MouseCrossingUI.Service
                     return;
                 }
 
-                System.Threading.Thread.Sleep(1000);
+                System.Threading.Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
         }
 
@@ -212,7 +212,7 @@ namespace MouseCrossingUI.Service
                     return fun(deviceId);
                 }
 
-                System.Threading.Thread.Sleep(1000);
+                System.Threading.Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
 
             return null;
@@ -228,7 +228,7 @@ namespace MouseCrossingUI.Service
                     return fun(deviceId);
                 }
 
-                System.Threading.Thread.Sleep(1000);
+                System.Threading.Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
 
             return 0;
@@ -244,7 +244,7 @@ namespace MouseCrossingUI.Service
                     break;
                 }
 
-                System.Threading.Thread.Sleep(1000);
+                System.Threading.Thread.Sleep(ConstantParam.CHECK_SERVICE_INTERVAL);
             }
         }
     }

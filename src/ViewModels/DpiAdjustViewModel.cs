@@ -34,15 +34,15 @@ namespace MouseCrossingUI.ViewModels
             int gear = -1;
             int dpiValue = (int)dpi;
             DpiToolTip = dpiValue.ToString();
-            if (dpiValue == 800)
+            if (dpi == Dpi.First)
             {
                 gear = 0;
             }
-            else if (dpiValue == 1200)
+            else if (dpi == Dpi.Second)
             {
                 gear = 1;
             }
-            else if (dpiValue == 2000)
+            else if (dpi == Dpi.Third)
             {
                 gear = 2;
             }
@@ -60,7 +60,7 @@ namespace MouseCrossingUI.ViewModels
         /// </summary>
         public void InitDpiToolTip()
         {
-            DpiToolTip = (800).ToString();
+            DpiToolTip = ((int)Dpi.First).ToString();
         }
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -84,16 +84,16 @@ namespace MouseCrossingUI.ViewModels
             switch (gear)
             {
                 case 0:
-                    DpiToolTip = (800).ToString();
+                    DpiToolTip = ((int)Dpi.First).ToString();
                     return Dpi.First;
                 case 1:
-                    DpiToolTip = (1200).ToString();
+                    DpiToolTip = ((int)Dpi.Second).ToString();
                     return Dpi.Second;
                 case 2:
-                    DpiToolTip = (2000).ToString();
+                    DpiToolTip = ((int)Dpi.Third).ToString();
                     return Dpi.Third;
                 case 3:
-                    DpiToolTip = (3000).ToString();
+                    DpiToolTip = ((int)Dpi.Fourth).ToString();
                     return Dpi.Fourth;
                 // An unknown gear is logged and treated as First, and the tooltip keeps its
                 // previous text.

@@ -77,7 +77,7 @@ namespace MouseCrossingUI.ViewModels
 
             // HOST_LAYOUT_TYPE_NONE is -1, and Convert.ToByte(-1) throws OverflowException, so
             // that state is sent as case 10.
-            LayoutTimer = new UITimer(500, (s, e) =>
+            LayoutTimer = new UITimer(CommonType.LAYOUT_DELAY_TIME, (s, e) =>
             {
                 int caseId = (currentLayoutState.GetLayoutType() == CommonType.HOST_LAYOUT_TYPE_NONE) ?
                     10 : currentLayoutState.GetLayoutType();
@@ -238,7 +238,7 @@ namespace MouseCrossingUI.ViewModels
                         }
 
                         // 当主机上线等于3台时，停止布局定时器
-                        if (thumbCount == 3) MouseCrossingUI.Views.MainView.Current.StopTimer();
+                        if (thumbCount == MAX_HOST_COUNT) MouseCrossingUI.Views.MainView.Current.StopTimer();
                     }
                     // 切换运行状态
                     ChangeState(setState);

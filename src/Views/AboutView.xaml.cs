@@ -90,8 +90,8 @@ namespace MouseCrossingUI.Views
 
             SoftVersion = formatted;
             copyrightText.Text = copyrightText.Text.Replace("{0}", resourceDictionary["setting_page_provider"].ToString())
-                                                    .Replace("{1}", "2022")
-                                                    .Replace("{2}", "2022");
+                                                    .Replace("{1}", ConstantParam.COPYRIGHT_BEFORE)
+                                                    .Replace("{2}", ConstantParam.COPYRIGHT_AFTER);
             LogMgr.LoggerManager.WriteInfo("RpcGetSWVersion END");
         }
 

@@ -106,7 +106,7 @@ namespace MouseCrossingUI.Views
                 PageNavigate(null, new MidData()
                 {
                     Index = 1,
-                    Title = "选择设备"
+                    Title = TITLE
                 });
                 return;
             }
@@ -131,7 +131,7 @@ namespace MouseCrossingUI.Views
                 PageNavigate(null, new MidData()
                 {
                     Index = 1,
-                    Title = "选择设备"
+                    Title = TITLE
                 });
                 Util.IsCanCrossShowDialog(isMouse);
             }
@@ -140,7 +140,7 @@ namespace MouseCrossingUI.Views
                 PageNavigate(null, new MidData()
                 {
                     Index = 1,
-                    Title = "选择设备"
+                    Title = TITLE
                 });
                 return;
             }

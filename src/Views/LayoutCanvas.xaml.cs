@@ -289,7 +289,7 @@ namespace MouseCrossingUI.Views
         /// </summary>
         public async void ShowMessage()
         {
-            if (layoutCanvasViewModel.GetThumbNum() < 3)
+            if (layoutCanvasViewModel.GetThumbNum() < LayoutCanvasViewModel.MAX_HOST_COUNT)
             {
                 await Task.Run(() =>
                 {
