@@ -37,25 +37,25 @@ namespace MouseCrossingUI.Utils
         /// including case-sensitive spelling of folder and color.
         /// </summary>
         public const string CD23_COLOR_SPACE_GRAY_URL = "../Asserts/CD23/ID/Space_Gray.png";
-        public const string CD23_COLOR_FOREST_GREEEN_URL = "../Asserts/CD23/ID/Forest_Green.png";
+        public const string CD23_COLOR_FOREST_GREEN_URL = "../Asserts/CD23/ID/Forest_Green.png";
         public const string CD23_COLOR_INTERSTELLAR_BLUE_URL = "../Asserts/CD23/ID/Interstellar_Blue.png";
-        public const string CD23_COLOR_MYSTIC_SLIVER_URL = "../Asserts/CD23/ID/Mystic_Silver.png";
+        public const string CD23_COLOR_MYSTIC_SILVER_URL = "../Asserts/CD23/ID/Mystic_Silver.png";
         public const string CD23_COLOR_OLIVE_GREEN_URL = "../Asserts/CD23/ID/Olive_Green.png";
-        public const string CD23_COLOR_SAKURA_PIN_URL = "../Asserts/CD23/ID/Sakura_Pink.png";
+        public const string CD23_COLOR_SAKURA_PINK_URL = "../Asserts/CD23/ID/Sakura_Pink.png";
         public const string CD23_COLOR_DEFAULT_URL = "../Asserts/CD23/ID/default.png";
 
         public const string CD26_COLOR_DEFAULT_URL = "../Asserts/CD26/ID/CD26_Default.png";
         public const string CD26_COLOR_WHITE_URL = "../Asserts/CD26/ID/CD26_White.png";
-        public const string CD26_COLOR_LNK_BLUE_URL = "../Asserts/CD26/ID/CD26_Ink_Blue.png";
+        public const string CD26_COLOR_INK_BLUE_URL = "../Asserts/CD26/ID/CD26_Ink_Blue.png";
         public const string CD26_COLOR_SPACE_GREY_URL ="../Asserts/CD26/ID/CD26_Space_Grey.png";
 
         /// <summary>
         /// Keyboard images are split by layout folder: CN has three colors, US only two, so there
         /// is no US Sakura Pink path.
         /// </summary>
-        public const string KEYBOAD_COLOR_SPACE_GREY_URL = "../Asserts/CD34/CN/icon_D_Space_Gray_CN.png";
-        public const string KEYBOAD_COLOR_OLIVE_GREEN_URL = "../Asserts/CD34/CN/icon_D_Olive_Green_CN.png";
-        public const string KEYBOAD_COLOR_SAKURA_PIN_URL = "../Asserts/CD34/CN/icon_D_Sakura_Pink_CN.png";
+        public const string KEYBOARD_COLOR_SPACE_GREY_URL = "../Asserts/CD34/CN/icon_D_Space_Gray_CN.png";
+        public const string KEYBOARD_COLOR_OLIVE_GREEN_URL = "../Asserts/CD34/CN/icon_D_Olive_Green_CN.png";
+        public const string KEYBOARD_COLOR_SAKURA_PINK_URL = "../Asserts/CD34/CN/icon_D_Sakura_Pink_CN.png";
 
         public const string US_KEYBOARD_COLOR_SPACE_GREY_URL = "../Asserts/CD34/US/icon_D_Space_Gray_US.png";
         public const string US_KEYBOARD_COLOR_OLIVE_GREEN_URL = "../Asserts/CD34/US/icon_D_Olive_Green_US.png";

@@ -102,11 +102,11 @@ namespace MouseCrossingUI.Views
             switch (lang)
             {
                 case "zh-CN":
-                    p.StartInfo.FileName = "https://consumer.galvorio.com/cn/support/accessories/wireless-mouse/";
+                    p.StartInfo.FileName = ConstantParam.MOUSE_CN_UPDATE_URL;
                     break;
                 case "en-US":
                 default:
-                    p.StartInfo.FileName = "https://consumer.galvorio.com/en/support/accessories/wireless-mouse/";
+                    p.StartInfo.FileName = ConstantParam.MOUSE_EN_UPDATE_URL;
                     break;
             }
             p.Start();
@@ -119,11 +119,11 @@ namespace MouseCrossingUI.Views
             switch (lang)
             {
                 case "zh-CN":
-                    p.StartInfo.FileName = "https://consumer.galvorio.com/cn/support/accessories/wireless-mouse/";
+                    p.StartInfo.FileName = ConstantParam.SOFT_CN_UPDATE_URL;
                     break;
                 case "en-US":
                 default:
-                    p.StartInfo.FileName = "https://consumer.galvorio.com/en/support/accessories/wireless-mouse/";
+                    p.StartInfo.FileName = ConstantParam.SOFT_EN_UPDATE_URL;
                     break;
             }
             p.Start();

@@ -127,11 +127,11 @@ namespace MouseCrossingUI.Views
                     {
                         // This replaces the name read from the native service, so the displayed
                         // name depends only on type and culture.
-                        deviceList[i].deviceName = "GALVORIO 蓝牙鼠标(第二代)";
+                        deviceList[i].deviceName = ConstantParam.MOUSE_CN_NAME_CD23;
                     }
                     else
                     {
-                        deviceList[i].deviceName = "GALVORIO Bluetooth Mouse(2nd Generation)";
+                        deviceList[i].deviceName = ConstantParam.MOUSE_EN_NAME_CD23;
                     }
 
                     _isBtnEnable = true;
@@ -141,28 +141,28 @@ namespace MouseCrossingUI.Views
                     switch (deviceList[i].deviceColor)
                     {
                         case 16:
-                            url = "../Asserts/CD23/ID/default.png";
+                            url = ConstantParam.CD23_COLOR_DEFAULT_URL;
                             break;
                         case 17:
-                            url = "../Asserts/CD23/ID/Forest_Green.png";
+                            url = ConstantParam.CD23_COLOR_FOREST_GREEN_URL;
                             break;
                         case 18:
-                            url = "../Asserts/CD23/ID/Interstellar_Blue.png";
+                            url = ConstantParam.CD23_COLOR_INTERSTELLAR_BLUE_URL;
                             break;
                         case 19:
-                            url = "../Asserts/CD23/ID/Mystic_Silver.png";
+                            url = ConstantParam.CD23_COLOR_MYSTIC_SILVER_URL;
                             break;
                         case 20:
-                            url = "../Asserts/CD23/ID/Olive_Green.png";
+                            url = ConstantParam.CD23_COLOR_OLIVE_GREEN_URL;
                             break;
                         case 21:
-                            url = "../Asserts/CD23/ID/Sakura_Pink.png";
+                            url = ConstantParam.CD23_COLOR_SAKURA_PINK_URL;
                             break;
                         case 22:
-                            url = "../Asserts/CD23/ID/Space_Gray.png";
+                            url = ConstantParam.CD23_COLOR_SPACE_GRAY_URL;
                             break;
                         default:
-                            url = "../Asserts/CD23/ID/default.png";
+                            url = ConstantParam.CD23_COLOR_DEFAULT_URL;
 
                             break;
                     }
@@ -170,15 +170,15 @@ namespace MouseCrossingUI.Views
 
                 if (deviceList[i].deviceType == PermissionDevice.轻量右屏 || deviceList[i].deviceType == PermissionDevice.轻量左屏)
                 {
-                    url = "../Asserts/CD26/ID/CD26_Default.png";
+                    url = ConstantParam.CD26_COLOR_DEFAULT_URL;
 
                     if (cultureInfoName == "zh-CN")
                     {
-                        deviceList[i].deviceName = "GALVORIO 无线鼠标";
+                        deviceList[i].deviceName = ConstantParam.MOUSE_CN_NAME_CD26;
                     }
                     else
                     {
-                        deviceList[i].deviceName = "GALVORIO Wireless Mouse";
+                        deviceList[i].deviceName = ConstantParam.MOUSE_EN_NAME_CD26;
                     }
 
                     // For 0x10c4 and 0x10c8 the button follows the online state. For the other two
@@ -188,33 +188,33 @@ namespace MouseCrossingUI.Views
                     switch (deviceList[i].deviceColor)
                     {
                         case 32:
-                            url = "../Asserts/CD26/ID/CD26_Default.png";
+                            url = ConstantParam.CD26_COLOR_DEFAULT_URL;
                             break;
                         case 33:
-                            url = "../Asserts/CD26/ID/CD26_White.png";
+                            url = ConstantParam.CD26_COLOR_WHITE_URL;
                             break;
                         case 34:
-                            url = "../Asserts/CD26/ID/CD26_Ink_Blue.png";
+                            url = ConstantParam.CD26_COLOR_INK_BLUE_URL;
                             break;
                         case 35:
-                            url = "../Asserts/CD26/ID/CD26_Space_Grey.png";
+                            url = ConstantParam.CD26_COLOR_SPACE_GREY_URL;
                             break;
                         default:
-                            url = "../Asserts/CD26/ID/CD26_Default.png";
+                            url = ConstantParam.CD26_COLOR_DEFAULT_URL;
                             break;
                     }
                 }
 
                 if (deviceList[i].deviceType == 0x10bf)
                 {
-                    url = "../Asserts/CD34/CN/icon_D_Space_Gray_CN.png";
+                    url = ConstantParam.KEYBOARD_COLOR_SPACE_GREY_URL;
                     if (cultureInfoName == "zh-CN")
                     {
-                        deviceList[i].deviceName = "GALVORIO 高键程智能键盘";
+                        deviceList[i].deviceName = ConstantParam.MOUSE_CN_NAME_CD34;
                     }
                     else
                     {
-                        deviceList[i].deviceName = "GALVORIO Ultrathin Keyboard";
+                        deviceList[i].deviceName = ConstantParam.MOUSE_EN_NAME_CD34;
                     }
 
                     _isBtnEnable = true;
@@ -222,22 +222,22 @@ namespace MouseCrossingUI.Views
                     switch (deviceList[i].deviceColor)
                     {
                         case 0x31:
-                            url = "../Asserts/CD34/CN/icon_D_Space_Gray_CN.png";
+                            url = ConstantParam.KEYBOARD_COLOR_SPACE_GREY_URL;
                             break;
                         case 0x32:
-                            url = "../Asserts/CD34/CN/icon_D_Olive_Green_CN.png";
+                            url = ConstantParam.KEYBOARD_COLOR_OLIVE_GREEN_URL;
                             break;
                         case 0x33:
-                            url = "../Asserts/CD34/CN/icon_D_Sakura_Pink_CN.png";
+                            url = ConstantParam.KEYBOARD_COLOR_SAKURA_PINK_URL;
                             break;
                         case 0x41:
-                            url = "../Asserts/CD34/US/icon_D_Space_Gray_US.png";
+                            url = ConstantParam.US_KEYBOARD_COLOR_SPACE_GREY_URL;
                             break;
                         case 0x42:
-                            url = "../Asserts/CD34/US/icon_D_Olive_Green_US.png";
+                            url = ConstantParam.US_KEYBOARD_COLOR_OLIVE_GREEN_URL;
                             break;
                         default:
-                            url = "../Asserts/CD34/CN/icon_D_Space_Gray_CN.png";
+                            url = ConstantParam.KEYBOARD_COLOR_SPACE_GREY_URL;
                             break;
                     }
                 }

@@ -525,11 +525,11 @@ namespace MouseCrossingUI.Views
                     // English name.
                     if (UICultureName == "zh-CN")
                     {
-                        DeviceName = "GALVORIO 蓝牙鼠标(第二代)";
+                        DeviceName = ConstantParam.MOUSE_CN_NAME_CD23;
                     }
                     else
                     {
-                        DeviceName = "GALVORIO Bluetooth Mouse(2nd Generation)";
+                        DeviceName = ConstantParam.MOUSE_EN_NAME_CD23;
                     }
                     break;
                 case PermissionDevice.轻量右屏:
@@ -537,11 +537,11 @@ namespace MouseCrossingUI.Views
                     ShortCutVisibility = Visibility.Visible;
                     if (UICultureName == "zh-CN")
                     {
-                        DeviceName = "GALVORIO 无线鼠标";
+                        DeviceName = ConstantParam.MOUSE_CN_NAME_CD26;
                     }
                     else
                     {
-                        DeviceName = "GALVORIO Wireless Mouse";
+                        DeviceName = ConstantParam.MOUSE_EN_NAME_CD26;
                     }
                     break;
             }
@@ -717,22 +717,22 @@ namespace MouseCrossingUI.Views
                     case PermissionDevice.标准双屏:
                         if (UICultureName == "zh-CN")
                         {
-                            process.StartInfo.FileName = "https://consumer.galvorio.com/cn/support/accessories/bluetooth-mouse-2nd-generation/";
+                            process.StartInfo.FileName = ConstantParam.MOUSE_CN_UPDATE_URL_CD23;
                         }
                         else
                         {
-                            process.StartInfo.FileName = "https://consumer.galvorio.com/en/support/accessories/bluetooth-mouse-2nd-generation/";
+                            process.StartInfo.FileName = ConstantParam.MOUSE_EN_UPDATE_URL_CD23;
                         }
                         break;
                     case PermissionDevice.轻量右屏:
                     case PermissionDevice.轻量左屏:
                         if (UICultureName == "zh-CN")
                         {
-                            process.StartInfo.FileName = "https://consumer.galvorio.com/cn/support/accessories/wireless-mouse/";
+                            process.StartInfo.FileName = ConstantParam.MOUSE_CN_UPDATE_URL;
                         }
                         else
                         {
-                            process.StartInfo.FileName = "https://consumer.galvorio.com/en/support/accessories/wireless-mouse/";
+                            process.StartInfo.FileName = ConstantParam.MOUSE_EN_UPDATE_URL;
                         }
                         break;
                 }
@@ -765,22 +765,22 @@ namespace MouseCrossingUI.Views
                     case PermissionDevice.标准双屏:
                         if (UICultureName == "zh-CN")
                         {
-                            process.StartInfo.FileName = "https://consumer.galvorio.com/cn/support/accessories/bluetooth-mouse-2nd-generation/";
+                            process.StartInfo.FileName = ConstantParam.MOUSE_CN_UPDATE_URL_CD23;
                         }
                         else
                         {
-                            process.StartInfo.FileName = "https://consumer.galvorio.com/en/support/accessories/bluetooth-mouse-2nd-generation/";
+                            process.StartInfo.FileName = ConstantParam.MOUSE_EN_UPDATE_URL_CD23;
                         }
                         break;
                     case PermissionDevice.轻量右屏:
                     case PermissionDevice.轻量左屏:
                         if (UICultureName == "zh-CN")
                         {
-                            process.StartInfo.FileName = "https://consumer.galvorio.com/cn/support/accessories/wireless-mouse/";
+                            process.StartInfo.FileName = ConstantParam.MOUSE_CN_UPDATE_URL;
                         }
                         else
                         {
-                            process.StartInfo.FileName = "https://consumer.galvorio.com/en/support/accessories/wireless-mouse/";
+                            process.StartInfo.FileName = ConstantParam.MOUSE_EN_UPDATE_URL;
                         }
                         break;
                 }

@@ -71,22 +71,22 @@ namespace MouseCrossingUI.Views
                 switch (midData.DeviceInfo.deviceColor)
                 {
                     case 0x31:
-                        MouseImage.Source = new BitmapImage(new Uri("../Asserts/CD34/CN/icon_D_Space_Gray_CN.png", UriKind.Relative));
+                        MouseImage.Source = new BitmapImage(new Uri(ConstantParam.KEYBOARD_COLOR_SPACE_GREY_URL, UriKind.Relative));
                         break;
                     case 0x32:
-                        MouseImage.Source = new BitmapImage(new Uri("../Asserts/CD34/CN/icon_D_Olive_Green_CN.png", UriKind.Relative));
+                        MouseImage.Source = new BitmapImage(new Uri(ConstantParam.KEYBOARD_COLOR_OLIVE_GREEN_URL, UriKind.Relative));
                         break;
                     case 0x33:
-                        MouseImage.Source = new BitmapImage(new Uri("../Asserts/CD34/CN/icon_D_Sakura_Pink_CN.png", UriKind.Relative));
+                        MouseImage.Source = new BitmapImage(new Uri(ConstantParam.KEYBOARD_COLOR_SAKURA_PINK_URL, UriKind.Relative));
                         break;
                     case 0x41:
-                        MouseImage.Source = new BitmapImage(new Uri("../Asserts/CD34/US/icon_D_Space_Gray_US.png", UriKind.Relative));
+                        MouseImage.Source = new BitmapImage(new Uri(ConstantParam.US_KEYBOARD_COLOR_SPACE_GREY_URL, UriKind.Relative));
                         break;
                     case 0x42:
-                        MouseImage.Source = new BitmapImage(new Uri("../Asserts/CD34/US/icon_D_Olive_Green_US.png", UriKind.Relative));
+                        MouseImage.Source = new BitmapImage(new Uri(ConstantParam.US_KEYBOARD_COLOR_OLIVE_GREEN_URL, UriKind.Relative));
                         break;
                     default:
-                        MouseImage.Source = new BitmapImage(new Uri("../Asserts/CD34/CN/icon_D_Space_Gray_CN.png", UriKind.Relative));
+                        MouseImage.Source = new BitmapImage(new Uri(ConstantParam.KEYBOARD_COLOR_SPACE_GREY_URL, UriKind.Relative));
                         break;
                 }
                 CrossBoard.Visibility = Visibility.Collapsed;
@@ -102,19 +102,19 @@ namespace MouseCrossingUI.Views
                 switch (midData.DeviceInfo.deviceColor)
                 {
                     case 0x20:
-                        MouseImage.Source = new BitmapImage(new Uri("../Asserts/CD26/ID/CD26_Default.png", UriKind.Relative));
+                        MouseImage.Source = new BitmapImage(new Uri(ConstantParam.CD26_COLOR_DEFAULT_URL, UriKind.Relative));
                         break;
                     case 0x21:
-                        MouseImage.Source = new BitmapImage(new Uri("../Asserts/CD26/ID/CD26_White.png", UriKind.Relative));
+                        MouseImage.Source = new BitmapImage(new Uri(ConstantParam.CD26_COLOR_WHITE_URL, UriKind.Relative));
                         break;
                     case 0x22:
-                        MouseImage.Source = new BitmapImage(new Uri("../Asserts/CD26/ID/CD26_Ink_Blue.png", UriKind.Relative));
+                        MouseImage.Source = new BitmapImage(new Uri(ConstantParam.CD26_COLOR_INK_BLUE_URL, UriKind.Relative));
                         break;
                     case 0x23:
-                        MouseImage.Source = new BitmapImage(new Uri("../Asserts/CD26/ID/CD26_Space_Grey.png", UriKind.Relative));
+                        MouseImage.Source = new BitmapImage(new Uri(ConstantParam.CD26_COLOR_SPACE_GREY_URL, UriKind.Relative));
                         break;
                     default:
-                        MouseImage.Source = new BitmapImage(new Uri("../Asserts/CD26/ID/CD26_Default.png", UriKind.Relative));
+                        MouseImage.Source = new BitmapImage(new Uri(ConstantParam.CD26_COLOR_DEFAULT_URL, UriKind.Relative));
                         break;
                 }
                 SetChecked();
