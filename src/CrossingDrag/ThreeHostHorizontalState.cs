@@ -271,10 +271,10 @@ namespace MouseCrossingUI.CrossingDrag
 
             // With thumbWidth 280 the centers are at CanvasCenter.X −288, 0 and +288, which leaves
             // 8 between thumb edges.
-            CanvasPoint halfDis = new CanvasPoint(thumbWidth + CommonType.THUMB_INTERVAL, 0); // thumb宽度 + 8
+            CanvasPoint centerOffset = new CanvasPoint(thumbWidth + CommonType.THUMB_INTERVAL, 0); // thumb宽度 + 8
             if (!hostOne.isDragging)
             {
-                context.SetPosition(hostOne, context.CanvasCenter - halfDis);
+                context.SetPosition(hostOne, context.CanvasCenter - centerOffset);
             }
             if (!hostTwo.isDragging)
             {
@@ -282,7 +282,7 @@ namespace MouseCrossingUI.CrossingDrag
             }
             if (!hostThree.isDragging)
             {
-                context.SetPosition(hostThree, context.CanvasCenter + halfDis);
+                context.SetPosition(hostThree, context.CanvasCenter + centerOffset);
             }
         }
 

@@ -11,6 +11,6 @@ namespace MouseCrossingUI.Models
         /// <summary>
         /// True when the add-device page was opened from the device list, so back returns there.
         /// </summary>
-        public bool IsTo { get; set; }
+        public bool IsFromDeviceList { get; set; }
     }
 }

@@ -90,7 +90,7 @@ namespace MouseCrossingUI.Views
         public static event EventHandler<MidData> PageNavigate;
         private void GoBack(object sender, RoutedEventArgs e)//回退到MainView页面
         {
-            if (midData.IsTo)
+            if (midData.IsFromDeviceList)
             {
                 midData.Index = 1;
                 PageNavigate(null, midData);
@@ -122,7 +122,7 @@ namespace MouseCrossingUI.Views
             // The view is kept across visits: the animations stopped on unload start again here.
             _storyboard1.Begin();
             _storyboard2.Begin();
-            if (midData.IsTo)
+            if (midData.IsFromDeviceList)
             {
                 bluetooth_title.Visibility = Visibility.Hidden;
                 usb_title.Visibility = Visibility.Hidden;

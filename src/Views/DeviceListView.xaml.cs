@@ -392,7 +392,7 @@ namespace MouseCrossingUI.Views
         private void Add_Click(object sender, RoutedEventArgs e)
         {
             _midData.Index = 4;
-            _midData.IsTo = true;
+            _midData.IsFromDeviceList = true;
             PageNavigate(null, _midData);
         }
 
