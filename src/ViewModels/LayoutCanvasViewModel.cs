@@ -54,7 +54,7 @@ namespace MouseCrossingUI.ViewModels
         /// <summary>
         /// Keys of the form ChannelIndex * DECIMAL_VAL + Direction, captured when a drag starts.
         /// </summary>
-        List<int> hostsInfoBeforeDrag = new List<int>(6);
+        List<int> hostsInfoBeforeDrag = new List<int>(CommonType.MAX_HOST_NUM);
 
         private const String MYHOST_CN = "本机";
         private const String MYHOST_US = "This Device";
